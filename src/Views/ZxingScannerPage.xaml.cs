@@ -1,0 +1,15 @@
+using TorvaNia.Base.ViewModels;
+using TorvaNia.Base.ViewModels.Refill;
+
+namespace TorvaNia.Base.Views
+{
+    /// <summary>
+    /// Placeholder page with no content; constructing it shows only BasePage defaults.
+    /// </summary>
+    public class ZxingScannerPage : BasePage
+    {
+        public ZxingScannerPage()
+        {
+        }
+    }
+}
