@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using TorvaNia.Base.ViewModels;
 using TorvaNia.Base.Services;
 using Xamarin.Forms;
-using TorvaNia.Base.DataModel;
 using TorvaNia.Base.Controllers;
 using System.Linq;
 using TorvaNia.Base.Services.Diagnostics;

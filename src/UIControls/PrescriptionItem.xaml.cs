@@ -1,7 +1,6 @@
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorvaNia.Base.DI;
 using TorvaNia.Base.UIControls.PrescriptionItemConverter;
 using TorvaNia.Base.i18n;
 
@@ -17,11 +16,17 @@ namespace TorvaNia.Base.UIControls
                 declaringType: typeof(PrescriptionItem)
             );
 
+        /// <summary>
+        /// One default PatientProfile is created here and shared by every item left unbound;
+        /// bindings default to two-way.
+        /// </summary>
         public static BindableProperty PrescriptionProperty =
             BindableProperty.Create(
                 propertyName: nameof(Prescription),
                 returnType: typeof(PatientProfile),
-                declaringType: typeof(PrescriptionItem)
+                declaringType: typeof(PrescriptionItem),
+                defaultValue: new PatientProfile(),
+                defaultBindingMode: BindingMode.TwoWay
             );
 
         public static BindableProperty IsRefillableProperty =
@@ -29,7 +34,8 @@ namespace TorvaNia.Base.UIControls
             nameof(IsRefillable),
             typeof(bool),
             typeof(PrescriptionItem),
-                defaultValue: false
+                defaultValue: false,
+                defaultBindingMode: BindingMode.TwoWay
             );
 
         public static BindableProperty IsAutofillProperty =

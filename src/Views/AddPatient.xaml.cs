@@ -84,7 +84,7 @@ namespace TorvaNia.Base.Views
 
 				// The account is validated again without biometrics so the home model is rebuilt,
 				// including the new patient.
-				HomeModel model = await AccountController.Validate(useBiometric: false);
+				Page model = await AccountController.Validate(useBiometric: false);
 
 				NavController.SwitchPage(model);
 
@@ -96,7 +96,7 @@ namespace TorvaNia.Base.Views
 		{
 			await ShowActivityIndicator(async () =>
 			{
-				HomeModel model = await AccountController.Validate(useBiometric: false);
+				Page model = await AccountController.Validate(useBiometric: false);
 				NavController.SwitchPage(model, false);
 
 			});
@@ -106,7 +106,7 @@ namespace TorvaNia.Base.Views
 		{
 			await ShowActivityIndicator(async () =>
 			{
-				HomeModel model = await AccountController.Validate(useBiometric: false);
+				Page model = await AccountController.Validate(useBiometric: false);
 				NavController.SwitchPage(model, false);
 
 			});

@@ -1,7 +1,5 @@
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
-using TorvaNia.Base.Services.Models;
-using TorvaNia.Base.Services.Services;
 using TorvaNia.Base.UIControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -9,6 +7,20 @@ namespace TorvaNia.Base.Views
 {
 	public partial class CreateAccount : BasePage
 	{
+		StackLayout TopView;
+		TextBox FirstName;
+		TextBox LastName;
+		TextBox Dob;
+		TextBox RxNumber;
+		TextBox Email;
+		TextBox Username;
+		TextBox Password;
+		TextBox PasswordConfirm;
+		Label PasswordInstructions;
+		StackLayout ButtonsView;
+		UIControls.CheckBox TermsOfUse;
+		Button CreateAccountButton;
+
 		private void InitializeComponent()
 		{
 			var root = new StackLayout

@@ -4,7 +4,6 @@ using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
 using Xamarin.Forms;
-using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;
 
 namespace TorvaNia.Base.Views

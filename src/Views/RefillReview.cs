@@ -1,19 +1,36 @@
 using System;
 using Newtonsoft.Json;
-using Valsavan.Core.Models;
 using TorvaNia.Base;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.UIControls;
 using TorvaNia.Base.Views;
 using TorvaNia.Base.i18n;
-using Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace TorvaNia.Base.Views {
 	public partial class RefillReview : BasePage {
+		StackLayout InfoView;
+		ListView RxNumberList;
+		ListView RxNumberList2;
+		StackLayout ButtonsView;
+
 		public RefillReview() {
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Rows of the Rx number list when autofill can be asked for.
+		/// </summary>
+		private static object LoadRxNumberTemplate() {
+			return new AutofillRxCell();
+		}
+
+		/// <summary>
+		/// Rows of the Rx number list without autofill.
+		/// </summary>
+		private static object LoadRxNumberTemplate2() {
+			return new RxCell();
 		}
 
 		private void InitializeComponent() {

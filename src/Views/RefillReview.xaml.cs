@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using TorvaNia.Base.Analytics;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.i18n;
 using TorvaNia.Configs;

@@ -12,7 +12,6 @@ using TorvaNia.Configs;
 using TorvaNia.Base.UIControls;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Models;
-using TorvaNia.Base.UIControls.CustomDynamicViews;
 using CheckBox = TorvaNia.Base.UIControls.CheckBox;
 
 namespace TorvaNia.Base.Views
@@ -433,7 +432,7 @@ namespace TorvaNia.Base.Views
             // Track the button click
             Analytics.LogInfo("Button_Reset_Password", "Reset password clicked");
 
-            ResetPassword page = AccountController.ShowPasswordReset();
+            PasswordRecovery page = AccountController.ShowPasswordReset();
             NavController.SwitchPage(page, true, NavType.Settings);
         }
 

@@ -7,7 +7,6 @@ using TorvaNia.Base.i18n;
 using TorvaNia.Base.UIControls;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.Controllers;
-using TorvaNia.Base.Helper;
 using System.Threading.Tasks;
 
 namespace TorvaNia.Base.Views {

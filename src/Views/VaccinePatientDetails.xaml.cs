@@ -5,7 +5,6 @@ namespace TorvaNia.Base.Views
     using TorvaNia.Base.Models;
     using TorvaNia.Base.Services;
     using TorvaNia.Base.UIControls;
-    using TorvaNia.Base.Views.Features.Account;
     using TorvaNia.RxWebApi;
     using System.Threading.Tasks;
     using Xamarin.Forms;

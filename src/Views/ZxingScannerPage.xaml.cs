@@ -1,5 +1,4 @@
 using TorvaNia.Base.ViewModels;
-using TorvaNia.Base.ViewModels.Refill;
 
 namespace TorvaNia.Base.Views
 {

@@ -22,6 +22,19 @@ namespace TorvaNia.Base.i18n
         /// </summary>
         public static string ProjectName;
 
+        // Keys read as constants by the views.
+        public const string Btn_Cancel = "Btn_Cancel";
+        public const string Btn_Edit = "Btn_Edit";
+        public const string PrescriptionItem_AutofillLabel = "PrescriptionItem_AutofillLabel";
+        public const string RefillAutofill_Instruction1 = "RefillAutofill_Instruction1";
+        public const string RefillAutofill_Instruction2 = "RefillAutofill_Instruction2";
+        public const string RefillReview_AlertTitle = "RefillReview_AlertTitle";
+        public const string RefillReview_ContactLabel = "RefillReview_ContactLabel";
+        public const string RefillReview_ContactLabelFull = "RefillReview_ContactLabelFull";
+        public const string RefillReview_PickupLabel = "RefillReview_PickupLabel";
+        public const string RefillReview_RxLabel = "RefillReview_RxLabel";
+        public const string RefillReview_Title = "RefillReview_Title";
+
         /// <summary>
         /// Volatile plus the lock in Instance gives lazy, once-only construction across threads.
         /// </summary>

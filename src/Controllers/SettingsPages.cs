@@ -1,0 +1,11 @@
+namespace TorvaNia.Base.Controllers
+{
+    public enum SettingsPages
+    {
+        SettingsMain,
+        PrivacyPolicy,
+        TermsOfUse,
+        SMSLink,
+        DebugScreen
+    }
+}
