@@ -11,7 +11,7 @@ namespace TorvaNia.Base.Controllers
     /// The Patient and VaccineHistory processes: the signed-in user, the account's patients and
     /// the account pages.
     /// </summary>
-    public class AccountController : IAppProcessController
+    public partial class AccountController : IAppProcessController
     {
         /// <summary>
         /// The signed-in account; null when nobody is signed in.
@@ -37,14 +37,5 @@ namespace TorvaNia.Base.Controllers
         public static AccountLogin Logout(bool fromSettings = false, bool fromProfile = false) => throw new NotImplementedException("Sign in, fingerprint sign in, create account, passwords and log out");
         public static void ClearUser() => throw new NotImplementedException("Sign in, fingerprint sign in, create account, passwords and log out");
         public static Task<ApiResponse<bool>> DeleteAccount(DeleteAccountInfo info) => throw new NotImplementedException("Sign in, fingerprint sign in, create account, passwords and log out");
-
-        public static Task<Page> ShowPrescriptions(AccountPatient patient) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<Page> ShowVaccinations(AccountPatient patient) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<string> SendAuthenticationPIN(ValidateInfo pin) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<string> RemovePatient(AccountPatient patient) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static bool IsValidPIN(string pin) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<ApiResponse<bool>> ValidatePatientPIN(ValidateInfo pin) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static AddPatient ShowAddPatient() => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<bool> AddPatient(AddPatientModel data) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
     }
 }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorvaNia.Base.Models;
+using TorvaNia.Base.Services;
+using TorvaNia.Base.Services.Diagnostics;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
 
@@ -20,6 +22,28 @@ namespace TorvaNia.Base.Controllers
         /// Banner height as a share of the screen width.
         /// </summary>
         public static double BannerRatio { get; set; } = 0.5;
+
+        /// <summary>
+        /// Asks the server for the company and sets the feature switches from it; on failure the
+        /// company stays as it was.
+        /// </summary>
+        public static async Task LoadCompanyInfo()
+        {
+            var response = await DependencyService.Get<IWebApi>().Company.GetCompanyInfo();
+            if (response.error || response.data == null)
+            {
+                Analytics.LogInfo("Company_Info", response.errorMessage);
+                return;
+            }
+            CompanyInfo = response.data;
+            CompanyInfo.Pages = CompanyInfo.Pages ?? new List<BannerPage>();
+            Features.IsEnableRxTransfer = CompanyInfo.bEnableRxTransfer;
+            Features.IsEnableRxAccount = CompanyInfo.bEnableRxAccount;
+            Features.IsEnableGrocery = CompanyInfo.bEnableGrocery;
+            Features.IsEnableAutoRefill = CompanyInfo.bEnableAutoRefill;
+            Features.IsEnableRefillPickupTime = CompanyInfo.bEnableRefillPickupTime;
+            Features.IsOnePatientPerAccount = CompanyInfo.bOnePatientPerAccount;
+        }
 
         public async Task<Page> GetNextPage(AppProcess process)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading.Tasks;
 using Android.Content;
 using TorvaNia.Base.BarcodeScanner;
 using TorvaNia.Base.Controllers;
@@ -7,6 +8,7 @@ using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.Views;
 using TorvaNia.Configs;
+using TorvaNia.RxWebApi;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -33,7 +35,11 @@ namespace TorvaNia.Droid
             DependencyService.Register<IScanner, Scanner>();
             TransferOldPharmacyInfo.IsScandit = true;
             AppResources.ProjectName = "TorvaNia";
-            ApplySettings(Environment.GetEnvironmentVariable("TORVANIA_API_URL"), Environment.GetEnvironmentVariable("TORVANIA_CONFIG"));
+            ApplySettings(Environment.GetEnvironmentVariable("TORVANIA_API_URL"), null);
+            DependencyService.Get<IWebApi>().UpdateUrls();
+            // The company's switches come first, so the brand's settings can override them.
+            Task.Run(HomeController.LoadCompanyInfo).Wait();
+            ApplySettings(null, Environment.GetEnvironmentVariable("TORVANIA_CONFIG"));
 
             ProcessControllerFactory.Init();
             ProcessControllerFactory.SetOpenAppURLs(new[]
