@@ -48,6 +48,23 @@ namespace TorvaNia.Tests
             TextScreen.Start(MainActivity.Start);
         }
 
+        /// <summary>
+        /// Taps the element whose whole line (after its number) is text, e.g. "button: Crash".
+        /// </summary>
+        public static void TapExact(string text)
+        {
+            foreach (var line in TextScreen.Render().Split('\n'))
+            {
+                var trimmed = line.Trim();
+                if (trimmed.StartsWith("[") && trimmed.EndsWith("] " + text))
+                {
+                    TextScreen.Tap(int.Parse(trimmed.Substring(1, trimmed.IndexOf(']') - 1)));
+                    return;
+                }
+            }
+            throw new Exception($"no \"{text}\" on the screen:\n{TextScreen.Render()}");
+        }
+
         public static bool Logged(string text)
         {
             lock (DeviceLog.Lines)
