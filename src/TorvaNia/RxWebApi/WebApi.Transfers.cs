@@ -7,7 +7,7 @@ namespace TorvaNia.RxWebApi
 {
     public interface ITransfersApi
     {
-
+        Task<ApiResponse<int>> SubmitTransfer(ImageTransfer transfer);
     }
 
     public partial class WebApi
@@ -16,6 +16,11 @@ namespace TorvaNia.RxWebApi
         {
             readonly WebApi api;
             public TransfersApi(WebApi api) { this.api = api; }
+
+            public Task<ApiResponse<int>> SubmitTransfer(ImageTransfer transfer)
+            {
+                return api.Send<int>(HttpMethod.Post, "api/transfers", transfer);
+            }
         }
     }
 }

@@ -1,0 +1,164 @@
+extern alias server;
+using System;
+using System.IO;
+using TorvaNia.Base.Controllers;
+using TorvaNia.Base.Models;
+using TorvaNia.Base.Services;
+using TorvaNia.Base.Views;
+using TorvaNia.Droid;
+using TorvaNia.RxWebApi;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace TorvaNia.Tests
+{
+    public class TransferTests
+    {
+        static readonly CompanyStore Store = new CompanyStore { vcCompanyStoreID = "101", nvcStoreName = "Main Street Pharmacy" };
+
+        static void EnterPatient(string lastName = "Lee")
+        {
+            TextScreen.Tap("Transfer");
+            TextScreen.Type("First Name", "Jamie");
+            TextScreen.Type("Last Name", lastName);
+            TextScreen.Type("Birth Date", "01151990");
+            TextScreen.Type("Phone", "5550109999");
+            TextScreen.Tap("Continue");
+        }
+
+        static TransferModel Data => ((TransferOldPharmacyInfo)TextScreen.CurrentPage).Data;
+
+        [Fact]
+        public void TransferWithScanAndPhotoReachesTheServer()
+        {
+            TestApp.Start();
+            string photo = Path.Combine(Path.GetTempPath(), "transfer-label.jpg");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3, 4 });
+            Environment.SetEnvironmentVariable("TORVANIA_CAMERA_PHOTO", photo);
+            Scanner.Input = new StringReader("RX-7654\n");
+            try
+            {
+                EnterPatient("");
+                Assert.True(TextScreen.Shows("Please fill in:  - Last Name"), TextScreen.Render());
+                TextScreen.Tap("OK");
+                TextScreen.Type("Last Name", "Lee");
+                TextScreen.Tap("Continue");
+
+                TextScreen.Type("Phone", "555");
+                TextScreen.Type("Rx Number *", "1234");
+                TextScreen.Tap("Continue");
+                Assert.True(TextScreen.Shows("Please enter a valid pharmacy phone number."), TextScreen.Render());
+                TextScreen.Tap("OK");
+                TextScreen.Type("Phone", "2175550123");
+                TextScreen.Tap("scan");
+                Assert.True(TextScreen.Shows("entry: \"RX-7654\""), TextScreen.Render());
+                TextScreen.Tap("Tap to take a photo");
+                Assert.True(TextScreen.Shows("image: (stream)"), TextScreen.Render());
+                TextScreen.Tap("Tap to retake");
+                TextScreen.Tap("Retake");
+                TextScreen.Tap("Tap to retake");
+                TextScreen.Tap("Use Photo");
+                Assert.IsType<TransferOldPharmacyInfo>(TextScreen.CurrentPage);
+
+                // The store step belongs to the store search; it is chosen here from code.
+                Data.SelectedStore = Store;
+                Data.IsFinishedSelectStore = true;
+                TextScreen.Tap("Continue");
+                Assert.IsType<TransferInfoReview>(TextScreen.CurrentPage);
+                Assert.True(TextScreen.Shows("Jamie Lee"), TextScreen.Render());
+                Assert.True(TextScreen.Shows("Rx Number: RX-7654"), TextScreen.Render());
+                TextScreen.Tap("Submit");
+
+                Assert.IsType<TransferSubmitted>(TextScreen.CurrentPage);
+                var sent = Assert.Single(TestApp.Server.Transfers).Transfer;
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, sent.bTransferImage);
+                Assert.Equal("2175550123", sent.vcStorePhone);
+                Assert.Equal("Lee", TestApp.Server.Contacts[sent.idContact].nvcLastName);
+
+                TextScreen.Tap("Return Home");
+                Assert.IsType<RootPage>(TextScreen.CurrentPage);
+                TextScreen.Tap("Yes");
+                Assert.True(TestApp.Logged("browser: open https://play.google.com/store/apps/details?id="));
+                TextScreen.OnMain(RateApp.ManageRating);
+                Assert.Equal(-1, TextScreen.Find("Rate the App"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TORVANIA_CAMERA_PHOTO", null);
+                Scanner.Input = Console.In;
+            }
+        }
+
+        [Fact]
+        public void BackStepsFollowTheControllerAndCancelsKeepTheForm()
+        {
+            TestApp.Start();
+            Scanner.Input = new StringReader("\n");
+            try
+            {
+                TextScreen.Tap("Transfer");
+                TextScreen.Back();
+                Assert.IsType<RootPage>(TextScreen.CurrentPage);
+
+                EnterPatient();
+                TextScreen.Type("Phone", "2175550123");
+                TextScreen.Type("Rx Number *", "1234");
+                TextScreen.Tap("scan");
+                TextScreen.Tap("Tap to take a photo");
+                Assert.True(TextScreen.Shows("entry: \"1234\""), TextScreen.Render());
+                Assert.True(TextScreen.Shows("Tap to take a photo"), TextScreen.Render());
+
+                TextScreen.Back();
+                Assert.IsType<TransferPatientInfo>(TextScreen.CurrentPage);
+                Assert.True(TextScreen.Shows("entry: \"Jamie\""), TextScreen.Render());
+                TextScreen.Tap("Continue");
+                Assert.True(TextScreen.Shows("entry: \"217-555-0123\""), TextScreen.Render());
+
+                Data.SelectedStore = Store;
+                Data.IsFinishedSelectStore = true;
+                TextScreen.Tap("Continue");
+                TextScreen.Back();
+                Assert.IsType<TransferOldPharmacyInfo>(TextScreen.CurrentPage);
+            }
+            finally
+            {
+                Scanner.Input = Console.In;
+            }
+        }
+
+        [Fact]
+        public void ServerErrorIsShownAndTheTransferStaysUnsent()
+        {
+            TestApp.Start();
+            EnterPatient();
+            TextScreen.Type("Phone", "2175550123");
+            TextScreen.Type("Rx Number *", "1234");
+            Data.SelectedStore = new CompanyStore { vcCompanyStoreID = "999", nvcStoreName = "Gone" };
+            Data.IsFinishedSelectStore = true;
+            var data = Data;
+            TextScreen.Tap("Continue");
+            TextScreen.Tap("Submit");
+
+            Assert.IsType<TransferInfoReview>(TextScreen.CurrentPage);
+            Assert.True(TextScreen.Shows("Please choose a store"), TextScreen.Render());
+            Assert.False(data.IsSubmitted);
+            Assert.Empty(TestApp.Server.Transfers);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task DeniedPermissionsGiveAnEmptyPhoto()
+        {
+            Environment.SetEnvironmentVariable("TORVANIA_CAMERA_PHOTO", typeof(TransferTests).Assembly.Location);
+            Environment.SetEnvironmentVariable("TORVANIA_PERMISSIONS", "denied");
+            try
+            {
+                Assert.Empty(await TransferController.TakeTransferPhoto());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TORVANIA_CAMERA_PHOTO", null);
+                Environment.SetEnvironmentVariable("TORVANIA_PERMISSIONS", null);
+            }
+        }
+    }
+}
