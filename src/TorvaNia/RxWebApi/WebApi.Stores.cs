@@ -7,7 +7,8 @@ namespace TorvaNia.RxWebApi
 {
     public interface IStoresApi
     {
-
+        /// <summary>Stores whose name, address, city or zip contains text.</summary>
+        Task<ApiResponse<List<CompanyStore>>> Search(string text);
     }
 
     public partial class WebApi
@@ -16,6 +17,11 @@ namespace TorvaNia.RxWebApi
         {
             readonly WebApi api;
             public StoresApi(WebApi api) { this.api = api; }
+
+            public Task<ApiResponse<List<CompanyStore>>> Search(string text)
+            {
+                return api.Send<List<CompanyStore>>(HttpMethod.Get, "api/stores?search=" + Uri.EscapeDataString(text ?? ""));
+            }
         }
     }
 }
