@@ -2,11 +2,9 @@ extern alias server;
 using System;
 using System.IO;
 using TorvaNia.Base.Controllers;
-using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.Views;
 using TorvaNia.Droid;
-using TorvaNia.RxWebApi;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -14,8 +12,6 @@ namespace TorvaNia.Tests
 {
     public class TransferTests
     {
-        static readonly CompanyStore Store = new CompanyStore { vcCompanyStoreID = "101", nvcStoreName = "Main Street Pharmacy" };
-
         static void EnterPatient(string lastName = "Lee")
         {
             TextScreen.Tap("Transfer");
@@ -26,7 +22,12 @@ namespace TorvaNia.Tests
             TextScreen.Tap("Continue");
         }
 
-        static TransferModel Data => ((TransferOldPharmacyInfo)TextScreen.CurrentPage).Data;
+        static void ChooseStore()
+        {
+            TextScreen.Type("Find a Store", "62701");
+            TextScreen.Tap("button: Search");
+            TextScreen.Tap("row: Main Street Pharmacy");
+        }
 
         [Fact]
         public void TransferWithScanAndPhotoReachesTheServer()
@@ -60,13 +61,12 @@ namespace TorvaNia.Tests
                 TextScreen.Tap("Use Photo");
                 Assert.IsType<TransferOldPharmacyInfo>(TextScreen.CurrentPage);
 
-                // The store step belongs to the store search; it is chosen here from code.
-                Data.SelectedStore = Store;
-                Data.IsFinishedSelectStore = true;
                 TextScreen.Tap("Continue");
+                ChooseStore();
                 Assert.IsType<TransferInfoReview>(TextScreen.CurrentPage);
                 Assert.True(TextScreen.Shows("Jamie Lee"), TextScreen.Render());
                 Assert.True(TextScreen.Shows("Rx Number: RX-7654"), TextScreen.Render());
+                Assert.True(TextScreen.Shows("image: (stream)") && TextScreen.Shows("Main Street Pharmacy"), TextScreen.Render());
                 TextScreen.Tap("Submit");
 
                 Assert.IsType<TransferSubmitted>(TextScreen.CurrentPage);
@@ -114,11 +114,15 @@ namespace TorvaNia.Tests
                 TextScreen.Tap("Continue");
                 Assert.True(TextScreen.Shows("entry: \"217-555-0123\""), TextScreen.Render());
 
-                Data.SelectedStore = Store;
-                Data.IsFinishedSelectStore = true;
                 TextScreen.Tap("Continue");
                 TextScreen.Back();
                 Assert.IsType<TransferOldPharmacyInfo>(TextScreen.CurrentPage);
+                TextScreen.Tap("Continue");
+                ChooseStore();
+                TextScreen.Back();
+                Assert.IsType<TransferOldPharmacyInfo>(TextScreen.CurrentPage);
+                TextScreen.Tap("Continue");
+                Assert.IsType<TransferInfoReview>(TextScreen.CurrentPage);
             }
             finally
             {
@@ -130,17 +134,18 @@ namespace TorvaNia.Tests
         public void ServerErrorIsShownAndTheTransferStaysUnsent()
         {
             TestApp.Start();
+            // A contact id the server no longer knows: its update fails.
+            SessionSettings.ContactId = Guid.NewGuid().ToString();
             EnterPatient();
             TextScreen.Type("Phone", "2175550123");
             TextScreen.Type("Rx Number *", "1234");
-            Data.SelectedStore = new CompanyStore { vcCompanyStoreID = "999", nvcStoreName = "Gone" };
-            Data.IsFinishedSelectStore = true;
-            var data = Data;
+            var data = ((TransferOldPharmacyInfo)TextScreen.CurrentPage).Data;
             TextScreen.Tap("Continue");
+            ChooseStore();
             TextScreen.Tap("Submit");
 
             Assert.IsType<TransferInfoReview>(TextScreen.CurrentPage);
-            Assert.True(TextScreen.Shows("Please choose a store"), TextScreen.Render());
+            Assert.True(TextScreen.Shows("Contact not found"), TextScreen.Render());
             Assert.False(data.IsSubmitted);
             Assert.Empty(TestApp.Server.Transfers);
         }
