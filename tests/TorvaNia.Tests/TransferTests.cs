@@ -86,6 +86,7 @@ namespace TorvaNia.Tests
             {
                 Environment.SetEnvironmentVariable("TORVANIA_CAMERA_PHOTO", null);
                 Scanner.Input = Console.In;
+                File.Delete(photo);
             }
         }
 
