@@ -20,5 +20,6 @@ namespace TorvaNia.Base.Controllers
         public static Task<ApiResponse<bool>> ValidatePatientPIN(ValidateInfo pin) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
         public static AddPatient ShowAddPatient() => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
         public static Task<bool> AddPatient(AddPatientModel data) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
+        public static Task<Page> ShowPatients() => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
     }
 }
