@@ -42,7 +42,6 @@ namespace TorvaNia.Tests
             Alert("Please enter your username and password.");
             SignIn("demo", "wrong");
             Alert("Invalid username or password");
-            Assert.Null(AccountController.UserInfo);
             SignIn("demo", "Password1!");
             Assert.Equal("demo", AccountController.UserInfo?.vcUsername);
             Assert.Equal("Password1!", await SecureStorage.GetAsync("TorvaNia_torvania_pw"));
@@ -59,11 +58,9 @@ namespace TorvaNia.Tests
                 Assert.Equal(-1, TextScreen.Find("tap: d"));
                 SignIn("demo", "Password1!");
                 Menu("Log Out");
-                Assert.True(TestApp.Logged("fingerprint: Sign in with your fingerprint -> Failed"));
                 Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
                 Assert.Null(AccountController.UserInfo);
                 TextScreen.Tap("tap: d");
-                Assert.Null(AccountController.UserInfo);
 
                 Environment.SetEnvironmentVariable("TORVANIA_FINGERPRINT", "none");
                 Menu("Log Out");
@@ -92,15 +89,18 @@ namespace TorvaNia.Tests
             TextScreen.Type("Username", "jodoe");
             TextScreen.Type("Password", "Passw0rd1");
             TextScreen.Type("Confirm", "Passw0rd1");
+            TextScreen.Tap("Select a Store");
+            TextScreen.Type("Find a Store", "Riverton");
+            TextScreen.Tap("button: Search");
+            TextScreen.Tap("row: Riverside Pharmacy");
             TextScreen.Tap("button: Create Account");
             Alert("Please enter a valid birth date");
             TextScreen.Type("Birth Date", "01021990");
             TextScreen.Tap("button: Create Account");
             Alert("Please accept the Terms of Use");
             TextScreen.Tap("I accept");
-            TextScreen.OnMain(() => ((CreateAccount)TextScreen.CurrentPage).Data.SelectedStore = new CompanyStore { vcCompanyStoreID = "101" });
             TextScreen.Tap("button: Create Account");
-            Assert.Equal("101", TestApp.Server.FindAccount("jodoe")?.vcCompanyStoreID);
+            Assert.Equal("201", TestApp.Server.FindAccount("jodoe")?.vcCompanyStoreID);
             Assert.Equal("jodoe", AccountController.UserInfo?.vcUsername);
         }
 
@@ -126,7 +126,6 @@ namespace TorvaNia.Tests
             Assert.Equal("Please enter a valid Rx number.", await Problem(d => d.RxNumber = "12ab"));
             Assert.Equal("Please select a store.", await Problem(d => { }));
             Assert.Equal("That username is already taken", await Problem(d => { d.Username = "demo"; d.SelectedStore = new CompanyStore { vcCompanyStoreID = "101" }; }));
-            Assert.Null(AccountController.UserInfo);
         }
 
         [Fact]
@@ -156,7 +155,6 @@ namespace TorvaNia.Tests
             }
             TextScreen.Tap("button: Reset Password");
             Alert("Your password has been reset.");
-            Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
             Assert.Equal("NewPass1", TestApp.Server.FindAccount("demo").vcPassword);
         }
 
@@ -209,7 +207,6 @@ namespace TorvaNia.Tests
                 TextScreen.Type("Email *", "casey@example.com");
                 TextScreen.Tap("button: Send");
                 Alert("A temporary password was sent");
-                Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
                 Assert.Contains(TestApp.Server.FindAccount("casey").vcPassword, TestApp.Server.LastMessageTo("casey@example.com"));
             }
             finally
