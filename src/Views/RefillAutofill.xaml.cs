@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Models;
 using TorvaNia.Base.Services;
@@ -61,6 +62,12 @@ namespace TorvaNia.Base.Views
                 this.Data.ShowAutofill = false;
                 NavController.SwitchPage(await RefillController.GetNextPage(this.Data), true, 1);
             }, null, false);
+        }
+
+        protected override async Task<bool> OnBackActionAsync()
+        {
+            await ShowActivityIndicator(() => RefillController.BackBtnClicked(RefillPages.Autofill, this.Data), null, false);
+            return true;
         }
     }
 }
