@@ -105,14 +105,45 @@ public static class TextScreen
     {
         if (MainThread.IsCurrent) return;
         MainThread.Start();
+        NetworkWatch.Start();
         for (var clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 30000; Thread.Sleep(10))
         {
-            if (!MainThread.IsIdle(out var quiet, out var stamp) || quiet < QuietMs) continue;
+            if (!MainThread.IsIdle(out var quiet, out var stamp) || quiet < QuietMs || NetworkWatch.Pending > 0) continue;
             var (changed, busy) = MainThread.Invoke(() => (ShowPages(), IsBusy(FindCurrentPage())), quiet: true);
             if (changed) MainThread.Post(() => { });   // a page was shown: wait a quiet time again
             MainThread.IsIdle(out _, out var after);
             if (!changed && !busy && after == stamp) return;
         }
+    }
+
+    /// <summary>
+    /// Counts the app's HTTP requests still under way (from HttpClient's diagnostic events), so a
+    /// request that shows no activity indicator still keeps the screen busy.
+    /// </summary>
+    sealed class NetworkWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        static int started;
+        static int pending;
+        public static int Pending => Volatile.Read(ref pending);
+
+        public static void Start()
+        {
+            if (Interlocked.Exchange(ref started, 1) == 0) DiagnosticListener.AllListeners.Subscribe(new NetworkWatch());
+        }
+
+        public void OnNext(DiagnosticListener listener)
+        {
+            if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this);
+        }
+
+        public void OnNext(KeyValuePair<string, object> e)
+        {
+            if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref pending);
+            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref pending);
+        }
+
+        public void OnCompleted() { }
+        public void OnError(Exception error) { }
     }
 
     /// <summary>The top modal page if any, else the current page of Application.Current.MainPage.</summary>
