@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using TorvaNia.Base.i18n;
 using TorvaNia.Base.Models;
+using TorvaNia.Base.Services;
 using TorvaNia.Base.Views;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
@@ -12,13 +16,111 @@ namespace TorvaNia.Base.Controllers
     /// </summary>
     public partial class AccountController
     {
-        public static Task<Page> ShowPrescriptions(AccountPatient patient) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<Page> ShowVaccinations(AccountPatient patient) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<string> SendAuthenticationPIN(ValidateInfo pin) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<string> RemovePatient(AccountPatient patient) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static bool IsValidPIN(string pin) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<ApiResponse<bool>> ValidatePatientPIN(ValidateInfo pin) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static AddPatient ShowAddPatient() => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public static Task<bool> AddPatient(AddPatientModel data) => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
+        static IPatientsApi PatientsApi => DependencyService.Get<IWebApi>().Patients;
+
+        public static async Task<Page> ShowPrescriptions(AccountPatient patient)
+        {
+            var response = await PatientsApi.GetPrescriptions(patient.idUserToken, patient.idPatientToken);
+            CheckResponse(response);
+            return new PatientPrescriptions(patient, response.data ?? new List<PatientProfile>());
+        }
+
+        public static async Task<Page> ShowVaccinations(AccountPatient patient)
+        {
+            var response = await PatientsApi.GetVaccinations(patient.idUserToken, patient.idPatientToken);
+            CheckResponse(response);
+            return new VaccinePatientDetails(new VaccinePatientModel { VaccinePatientProfiles = response.data }, patient);
+        }
+
+        /// <summary>
+        /// Asks the server to text a new PIN to the patient; the server's error, or "" when sent.
+        /// </summary>
+        public static async Task<string> SendAuthenticationPIN(ValidateInfo pin)
+        {
+            return ErrorText(await PatientsApi.SendPIN(pin));
+        }
+
+        /// <summary>
+        /// The server's error, or "" when the patient was removed from the account.
+        /// </summary>
+        public static async Task<string> RemovePatient(AccountPatient patient)
+        {
+            var request = new RemovePatientRequest { idUserToken = patient.idUserToken, idPatientToken = patient.idPatientToken };
+            return ErrorText(await PatientsApi.RemovePatient(request));
+        }
+
+        /// <summary>
+        /// The local check before a PIN is sent to the server: digits only, not empty.
+        /// </summary>
+        public static bool IsValidPIN(string pin)
+        {
+            return !string.IsNullOrEmpty(pin) && pin.All(char.IsDigit);
+        }
+
+        public static Task<ApiResponse<bool>> ValidatePatientPIN(ValidateInfo pin)
+        {
+            return PatientsApi.ValidatePIN(pin);
+        }
+
+        public static AddPatient ShowAddPatient()
+        {
+            return new AddPatient(new AddPatientModel());
+        }
+
+        /// <summary>
+        /// Adds the patient to the signed-in account; a refusal of the server is thrown as a
+        /// UserException, so the form stays open.
+        /// </summary>
+        public static async Task<bool> AddPatient(AddPatientModel data)
+        {
+            var response = await PatientsApi.AddPatient(new AddPatientRequest
+            {
+                idUserToken = UserInfo.idUserToken,
+                nvcFirstName = data.FirstName,
+                nvcLastName = data.LastName,
+                dtDOB = data.DOB,
+                vcRxNumber = data.RxNumber,
+                vcCompanyStoreID = data.SelectedStore?.vcCompanyStoreID,
+                vcPassword = data.Password
+            });
+            CheckResponse(response, AppResources.Get("AddPatient_AlertTitle"));
+            return true;
+        }
+
+        /// <summary>
+        /// The signed-in user's page: the PatientList of the account's patients, or with
+        /// Features.IsOnePatientPerAccount the own patient's prescriptions (vaccinations in the
+        /// VaccineHistory process).
+        /// </summary>
+        public static async Task<Page> ShowPatients()
+        {
+            var response = await PatientsApi.GetPatients(UserInfo.idUserToken);
+            CheckResponse(response);
+            var patients = response.data ?? new List<AccountPatient>();
+            if (!Features.IsOnePatientPerAccount)
+            {
+                return new PatientList(patients);
+            }
+            // Matching user and patient tokens mark the account's own patient.
+            var own = patients.First(p => p.idUserToken == p.idPatientToken);
+            return NavController.CurrentProcess.Title == "VaccineHistory" ? await ShowVaccinations(own) : await ShowPrescriptions(own);
+        }
+
+        static void CheckResponse<T>(ApiResponse<T> response, string title = null)
+        {
+            if (response.error)
+            {
+                throw new UserException(title ?? AppResources.Get("Label_ErrorTitle"), ErrorText(response));
+            }
+        }
+
+        static string ErrorText<T>(ApiResponse<T> response)
+        {
+            if (!response.error)
+            {
+                return string.Empty;
+            }
+            return string.IsNullOrEmpty(response.errorMessage) ? AppResources.Get("Label_GeneralError") : response.errorMessage;
+        }
     }
 }

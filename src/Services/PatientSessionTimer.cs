@@ -1,4 +1,6 @@
 using System;
+using TorvaNia.Base.Controllers;
+using Xamarin.Forms;
 
 namespace TorvaNia.Base.Services
 {
@@ -7,7 +9,27 @@ namespace TorvaNia.Base.Services
     /// </summary>
     public class PatientSessionTimer
     {
-        public void ResetTimer() => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
-        public void StopTimer() => throw new NotImplementedException("Patients, PIN validation, prescriptions, Rx image and vaccine history");
+        public static TimeSpan Timeout { get; set; } = TimeSpan.FromMinutes(5);
+
+        // Each start or stop makes the timers started before it stale.
+        int generation;
+
+        public void ResetTimer()
+        {
+            int started = ++generation;
+            Device.StartTimer(Timeout, () =>
+            {
+                if (started == generation)
+                {
+                    NavController.GoHome();
+                }
+                return false;
+            });
+        }
+
+        public void StopTimer()
+        {
+            generation++;
+        }
     }
 }

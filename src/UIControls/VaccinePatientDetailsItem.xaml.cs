@@ -58,12 +58,13 @@ namespace TorvaNia.Base.UIControls
         private void SetupAccessibility()
         {
             var name = VaccinePatientDetailsConverter.ConvertName(Vaccine);
-            var dob = VaccinePatientDetailsConverter.ConvertSold(Vaccine, true);
+            var dob = VaccinePatientDetailsConverter.ConvertDOB(Vaccine, true);
             var soldDate = VaccinePatientDetailsConverter.ConvertSold(Vaccine, true);
             var vaccineName = VaccinePatientDetailsConverter.ConvertVaccineName(Vaccine);
             var location = VaccinePatientDetailsConverter.ConvertLocation(Vaccine);
 
-            // The localized format takes five arguments in this order, {0} to {4}.
+            // The localized format takes five arguments in this order, {0} to {4}: name, birth date,
+            // date given, vaccine and location.
             var vaccinationHistoryItemInfo = string.Format(AppText.Get("Accessibility_Prescription_History_Item_Format"),
                                                            name, dob, soldDate, vaccineName, location);
             SetValue(AutomationProperties.NameProperty, vaccinationHistoryItemInfo);

@@ -363,7 +363,7 @@ namespace PharmacyStub
             {
                 var account = AccountOf(request.idUserToken);
                 if (account == null) return Expired<bool>();
-                var patient = account.Patients.FirstOrDefault(p => p.idPatientToken == request.idPatientToken);
+                var patient = FindPatient(account, request.idUserToken, request.idPatientToken);
                 if (patient == null) return Fail<bool>("Patient not found");
                 if (patient.bOwn) return Fail<bool>("The account holder cannot be removed");
                 account.Patients.Remove(patient);
@@ -378,7 +378,7 @@ namespace PharmacyStub
             {
                 var account = AccountOf(info.idUserToken);
                 if (account == null) return Expired<bool>();
-                var patient = account.Patients.FirstOrDefault(p => p.idPatientToken == info.idPatientToken);
+                var patient = FindPatient(account, info.idUserToken, info.idPatientToken);
                 if (patient == null) return Fail<bool>("Patient not found");
                 var phone = Digits(patient.primaryPhone);
                 if (phone.Length == 0) return Fail<bool>("There is no phone number on file for this patient. Please call the pharmacy.");
@@ -396,7 +396,7 @@ namespace PharmacyStub
             {
                 var account = AccountOf(info.idUserToken);
                 if (account == null) return Expired<bool>();
-                var patient = account.Patients.FirstOrDefault(p => p.idPatientToken == info.idPatientToken);
+                var patient = FindPatient(account, info.idUserToken, info.idPatientToken);
                 if (patient == null) return Fail<bool>("Patient not found");
                 if (string.IsNullOrEmpty(patient.vcPIN) || (info.vcPIN ?? "").Trim() != patient.vcPIN)
                     return Fail<bool>("The PIN you entered is not correct");
@@ -600,12 +600,15 @@ namespace PharmacyStub
             failure = null;
             var account = AccountOf(ParseGuid(token));
             if (account == null) { failure = Expired<T>(); return null; }
-            var id = ParseGuid(patientToken);
-            var patient = account.Patients.FirstOrDefault(p => p.idPatientToken == id);
+            var patient = FindPatient(account, ParseGuid(token), ParseGuid(patientToken));
             if (patient == null) { failure = Fail<T>("Patient not found"); return null; }
             if (!patient.iActivated) { failure = Fail<T>("This patient has not been verified yet. Please enter the PIN we send by text message."); return null; }
             return patient;
         }
+
+        /// <summary>The app knows the account's own patient by a patient token equal to the user token.</summary>
+        static PatientRecord FindPatient(AccountRecord account, Guid userToken, Guid patientToken) =>
+            account.Patients.FirstOrDefault(p => p.idPatientToken == patientToken || (p.bOwn && patientToken == userToken));
 
         IEnumerable<PatientRecord> AllPatients() => Accounts.SelectMany(a => a.Patients).Concat(PharmacyPatients);
 
@@ -687,7 +690,7 @@ namespace PharmacyStub
         static AccountPatient ToAccountPatient(PatientRecord p, Guid userToken) => new AccountPatient
         {
             idUserToken = userToken,
-            idPatientToken = p.idPatientToken,
+            idPatientToken = p.bOwn ? userToken : p.idPatientToken,
             nvcFirstName = p.nvcFirstName,
             nvcLastName = p.nvcLastName,
             dtDOB = p.dtDOB,
