@@ -36,18 +36,21 @@ namespace TorvaNia.Tests
         }
 
         /// <summary>
-        /// The patient list opens a patient without the activity indicator, so the screen may be
-        /// idle before the server answered.
+        /// The patient list opens a patient without the activity indicator, and the PIN dialog
+        /// notices its buttons off the main thread, so the screen may be idle before either.
         /// </summary>
-        static void WaitFor<T>()
+        static void WaitUntil(Func<bool> done)
         {
-            for (int i = 0; i < 100 && !(TextScreen.CurrentPage is T); i++)
+            for (int i = 0; i < 100 && !done(); i++)
             {
                 Thread.Sleep(50);
                 TextScreen.WaitIdle();
             }
-            Assert.IsType<T>(TextScreen.CurrentPage);
+            TextScreen.WaitIdle();
+            Assert.True(done(), TextScreen.Render());
         }
+
+        static void WaitFor<T>() => WaitUntil(() => TextScreen.CurrentPage is T);
 
         static server::PharmacyStub.PatientRecord Patient(string firstName) =>
             TestApp.Server.FindAccount("demo").Patients.FirstOrDefault(p => p.nvcFirstName == firstName);
@@ -76,27 +79,29 @@ namespace TorvaNia.Tests
             SignIn();
             TextScreen.Tap("Sam Morgan");
             TextScreen.Tap("button: Cancel");
-            Assert.False(TextScreen.Shows("Verify Patient"));
+            WaitUntil(() => !TextScreen.Shows("Verify Patient"));
 
             TextScreen.Tap("Sam Morgan");
             TextScreen.Tap(TextScreen.Find("button: Send PIN") - 1);   // the SMS box
             TextScreen.Tap("button: Send PIN");
+            WaitUntil(() => TestApp.Server.LastMessageTo("5550100002") != null);
             var pin = TestApp.Server.LastMessageTo("5550100002").Split(' ').Last();
             Assert.True(Patient("Sam").isSMS);
 
             TextScreen.Tap("Sam Morgan");
             TextScreen.Type("Enter the PIN", "000000");
             TextScreen.Tap("Submit");
-            Assert.True(TextScreen.Shows("The PIN you entered is not correct"), TextScreen.Render());
+            WaitUntil(() => TextScreen.Shows("The PIN you entered is not correct"));
             TextScreen.Tap("OK");
 
             TextScreen.Tap("Sam Morgan");
             TextScreen.Tap("Submit");
-            Assert.True(TextScreen.Shows("Invalid PIN"), TextScreen.Render());
+            WaitUntil(() => TextScreen.Shows("Invalid PIN"));
             TextScreen.Tap("OK");
 
             TextScreen.Type("Enter the PIN", pin);
             TextScreen.Tap("Submit");
+            WaitUntil(() => TextScreen.Shows("The patient has been verified."));
             TextScreen.Tap("OK");
             WaitFor<PatientPrescriptions>();
             Assert.True(TextScreen.Shows("Albuterol HFA inhaler"));
@@ -135,7 +140,10 @@ namespace TorvaNia.Tests
             TextScreen.Type("Rx Number", "76-54");
             TextScreen.Type("Account Password", "wrong");
             Add("Please select a store.");
-            TextScreen.OnMain(() => ((AddPatient)TextScreen.CurrentPage).Data.SelectedStore = new CompanyStore { vcCompanyStoreID = "101" });
+            TextScreen.Tap("Select a Store");
+            TextScreen.Type("Find a Store", "Springfield");
+            TextScreen.Tap("button: Search");
+            TextScreen.Tap("row: Main Street Pharmacy");
             Add("Please enter a valid Rx number.");
             TextScreen.Type("Rx Number", "7654321");
             TextScreen.Type("Birth Date", "13/45/2015");
@@ -183,13 +191,12 @@ namespace TorvaNia.Tests
         {
             TestApp.Start();
             SignIn();
-            PatientSessionTimer.Timeout = TimeSpan.FromMilliseconds(400);
+            TextScreen.Tap("Alex Morgan");
+            WaitFor<PatientPrescriptions>();
+            PatientSessionTimer.Timeout = TimeSpan.FromMilliseconds(300);
             try
             {
-                TextScreen.Tap("Alex Morgan");
-                WaitFor<PatientPrescriptions>();
                 TextScreen.Tap("Lisinopril");
-                TextScreen.Back();
                 WaitFor<RootPage>();
             }
             finally
@@ -218,7 +225,7 @@ namespace TorvaNia.Tests
             SignIn();
             TestApp.Server.ExpireAllSessions();
             TextScreen.Tap("Alex Morgan");
-            Assert.True(TextScreen.Shows("Session expired"), TextScreen.Render());
+            WaitUntil(() => TextScreen.Shows("Session expired"));
         }
     }
 }
