@@ -1,14 +1,12 @@
-extern alias server;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.Views;
 using TorvaNia.RxWebApi;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
-using ServerLogin = server::TorvaNia.RxWebApi.LoginRequest;
 
 namespace TorvaNia.Tests
 {
@@ -16,8 +14,8 @@ namespace TorvaNia.Tests
     {
         static void SignIn(string user = "demo", string password = "Password1!")
         {
-            var account = TestApp.Server.Login(new ServerLogin { vcUsername = user, vcPassword = password }).data;
-            AccountController.UserInfo = JsonConvert.DeserializeObject<UserAccount>(JsonConvert.SerializeObject(account));
+            var request = new LoginRequest { vcUsername = user, vcPassword = password };
+            AccountController.UserInfo = DependencyService.Get<IWebApi>().Account.Login(request).Result.data;
         }
 
         static void OpenSettings()
@@ -29,6 +27,16 @@ namespace TorvaNia.Tests
 
         static bool ServerSMSEnabled() =>
             TestApp.Server.FindAccount("demo").Settings["smsenabled"].ToBool();
+
+        [Fact]
+        public void SignedOutShowsTheSignInRow()
+        {
+            TestApp.Start();
+            OpenSettings();
+            Assert.Equal(-1, TextScreen.Find("button: Delete Account"));
+            TextScreen.Tap("button: Sign In");
+            Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
+        }
 
         [Fact]
         public void SignedInShowsResetPasswordOrSynoLinChangePasswordAndDeleteAccount()
@@ -115,6 +123,13 @@ namespace TorvaNia.Tests
             Assert.True(ServerSMSEnabled());
             Assert.IsType<Settings>(TextScreen.CurrentPage);
             Assert.True(TextScreen.Shows("Pending: reply") && TextScreen.Find("[x] Receive text messages") > 0, TextScreen.Render());
+            TestApp.Server.ExpireAllSessions();
+            TextScreen.Tap("[x] Receive text messages");
+            TextScreen.Tap("button: Confirm");
+            Assert.True(TextScreen.Shows("Session timed out."), TextScreen.Render());
+            TextScreen.Tap("button: OK");
+            Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
+            Assert.Null(AccountController.UserInfo);
         }
 
         [Fact]
@@ -163,6 +178,24 @@ namespace TorvaNia.Tests
             Assert.True(TextScreen.Shows("Taps: 5"), TextScreen.Render());
             for (int i = 0; i < 5; i++) TextScreen.Tap("tap: Version");
             Assert.IsType<DebugScreen>(TextScreen.CurrentPage);
+        }
+
+        [Fact]
+        public void DeleteAccountAsksThenDeletesAndLogsOut()
+        {
+            TestApp.Start();
+            SignIn("casey", "Secret123");
+            OpenSettings();
+            TextScreen.Tap("button: Delete Account");
+            TextScreen.Tap("button: No");
+            Assert.NotNull(TestApp.Server.FindAccount("casey"));
+            TextScreen.Tap("button: Delete Account");
+            TextScreen.Tap("button: Yes");
+            Assert.Null(TestApp.Server.FindAccount("casey"));
+            Assert.True(TextScreen.Shows("Your account has been deleted."), TextScreen.Render());
+            TextScreen.Tap("button: OK");
+            Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
+            Assert.Null(AccountController.UserInfo);
         }
     }
 }
