@@ -29,7 +29,7 @@ namespace TorvaNia.Tests
         static void Menu(string process)
         {
             TextScreen.Tap("menu list button");
-            TextScreen.Tap(process);
+            TestApp.TapExact("tap: " + process);
         }
 
         [Fact]
