@@ -21,14 +21,14 @@ namespace TorvaNia.Base.Controllers
         public static async Task<Page> ShowPrescriptions(AccountPatient patient)
         {
             var response = await PatientsApi.GetPrescriptions(patient.idUserToken, patient.idPatientToken);
-            CheckResponse(response);
+            Check(response, "Label_ErrorTitle");
             return new PatientPrescriptions(patient, response.data ?? new List<PatientProfile>());
         }
 
         public static async Task<Page> ShowVaccinations(AccountPatient patient)
         {
             var response = await PatientsApi.GetVaccinations(patient.idUserToken, patient.idPatientToken);
-            CheckResponse(response);
+            Check(response, "Label_ErrorTitle");
             return new VaccinePatientDetails(new VaccinePatientModel { VaccinePatientProfiles = response.data }, patient);
         }
 
@@ -83,7 +83,7 @@ namespace TorvaNia.Base.Controllers
                 vcCompanyStoreID = data.SelectedStore?.vcCompanyStoreID,
                 vcPassword = data.Password
             });
-            CheckResponse(response, AppResources.Get("AddPatient_AlertTitle"));
+            Check(response, "AddPatient_AlertTitle");
             return true;
         }
 
@@ -95,7 +95,7 @@ namespace TorvaNia.Base.Controllers
         public static async Task<Page> ShowPatients()
         {
             var response = await PatientsApi.GetPatients(UserInfo.idUserToken);
-            CheckResponse(response);
+            Check(response, "Label_ErrorTitle");
             var patients = response.data ?? new List<AccountPatient>();
             if (!Features.IsOnePatientPerAccount)
             {
@@ -106,17 +106,9 @@ namespace TorvaNia.Base.Controllers
             return NavController.CurrentProcess.Title == "VaccineHistory" ? await ShowVaccinations(own) : await ShowPrescriptions(own);
         }
 
-        static void CheckResponse<T>(ApiResponse<T> response, string title = null)
-        {
-            if (response.error)
-            {
-                throw new UserException(title ?? AppResources.Get("Label_ErrorTitle"), ErrorText(response));
-            }
-        }
-
         static string ErrorText<T>(ApiResponse<T> response)
         {
-            if (!response.error)
+            if (response.success)
             {
                 return string.Empty;
             }

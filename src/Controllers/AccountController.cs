@@ -251,7 +251,7 @@ namespace TorvaNia.Base.Controllers
         {
             if (!response.success)
             {
-                throw new UserException(AppResources.Get(titleKey), response.errorMessage);
+                throw new UserException(AppResources.Get(titleKey), ErrorText(response));
             }
             return response.data;
         }

@@ -82,7 +82,7 @@ namespace TorvaNia.Base.Views
 				// addSuccess is never read, so the page moves on whatever AddPatient returns.
 				bool addSuccess = await AccountController.AddPatient(Data);
 
-				// The account is validated again without biometrics so the home model is rebuilt,
+				// The account is validated again without biometrics so the patients page is rebuilt,
 				// including the new patient.
 				Page model = await AccountController.Validate(useBiometric: false);
 
