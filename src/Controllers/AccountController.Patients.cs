@@ -57,9 +57,11 @@ namespace TorvaNia.Base.Controllers
             return !string.IsNullOrEmpty(pin) && pin.All(char.IsDigit);
         }
 
-        public static Task<ApiResponse<bool>> ValidatePatientPIN(ValidateInfo pin)
+        public static async Task<ApiResponse<bool>> ValidatePatientPIN(ValidateInfo pin)
         {
-            return PatientsApi.ValidatePIN(pin);
+            var response = await PatientsApi.ValidatePIN(pin);
+            CheckSession(response);
+            return response;
         }
 
         public static AddPatient ShowAddPatient()
@@ -108,6 +110,7 @@ namespace TorvaNia.Base.Controllers
 
         static string ErrorText<T>(ApiResponse<T> response)
         {
+            CheckSession(response);
             if (response.success)
             {
                 return string.Empty;

@@ -158,7 +158,7 @@ namespace TorvaNia.Base.Controllers
             {
                 await KeepCredentials(username, password);
             }
-            return response.message;
+            return response.errorMessage;
         }
 
         public static SynoLinChangePassword ShowSynoLinChangePassword(bool showCancelBtn)
@@ -176,7 +176,7 @@ namespace TorvaNia.Base.Controllers
             });
             Check(response, "SynoLin_ChangePassword_AlertTitle");
             await KeepCredentials(UserInfo.vcUsername, newPassword);
-            return response.message;
+            return response.errorMessage;
         }
 
         public static Page ShowSynoLinRecoverUsername()
@@ -198,7 +198,7 @@ namespace TorvaNia.Base.Controllers
             var request = new RecoverRequest { vcEmail = email.Trim() };
             var response = recoverUsername ? await AccountApi.RecoverUsername(request) : await AccountApi.RecoverPassword(request);
             Check(response, recoverUsername ? "SynoLin_RecoverUsername_Title" : "SynoLin_RecoverPassword_Title");
-            return response.message;
+            return response.errorMessage;
         }
 
         public static AccountLogin Logout(bool fromSettings = false, bool fromProfile = false)
@@ -245,7 +245,20 @@ namespace TorvaNia.Base.Controllers
         }
 
         /// <summary>
-        /// The answer's data; a failed call becomes a UserException with the server's error.
+        /// An answer of -122 ends the session: a UserException signs the user out and, once its
+        /// alert is seen, opens the sign-in page (as Settings does).
+        /// </summary>
+        public static void CheckSession<T>(ApiResponse<T> response)
+        {
+            if (response.errorCode == -122)
+            {
+                throw new UserException("Session timed out.", "Please log back in.") { NextPage = Logout() };
+            }
+        }
+
+        /// <summary>
+        /// The answer's data; a failed call becomes a UserException with the server's error (an
+        /// ended session the one of CheckSession, through ErrorText).
         /// </summary>
         static T Check<T>(ApiResponse<T> response, string titleKey)
         {

@@ -52,6 +52,8 @@ namespace TorvaNia.Base.Controllers
             {
                 return new RefillReview(data);
             }
+            // Cleared first, so a refused submit shows the review again.
+            data.IsFinishedReview = false;
             return new RefillSubmitted(data, await SubmitRefill(data));
         }
 
@@ -123,6 +125,7 @@ namespace TorvaNia.Base.Controllers
                 RxNumbers = data.RxNumbers.Select(rx => new RefillRxNumber { vcRxNumber = rx.RxNumber, bAutofill = rx.IsAutofill }).ToList()
             };
             var res = await DependencyService.Get<IWebApi>().Refills.SubmitRefill(request);
+            AccountController.CheckSession(res);
             if (res.error)
             {
                 throw new UserException(title, res.errorMessage);

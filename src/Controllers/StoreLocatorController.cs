@@ -72,6 +72,8 @@ namespace TorvaNia.Base.Controllers
                     NavController.SwitchPage(TransferController.GetNextPage(transfer));
                     break;
                 case RefillModel refill:
+                    // Pickup times are the store's own: another store asks for its time again.
+                    refill.IsFinishedPickupTime &= refill.SelectedStore?.vcCompanyStoreID == store.vcCompanyStoreID;
                     refill.SelectedStore = store;
                     refill.IsFinishedSelectStore = true;
                     NavController.SwitchPage(await RefillController.GetNextPage(refill));

@@ -1,4 +1,5 @@
 using System;
+using Xamarin.Forms;
 
 namespace TorvaNia.Base.Services
 {
@@ -8,6 +9,11 @@ namespace TorvaNia.Base.Services
     public class UserException : Exception
     {
         public string Title { get; }
+
+        /// <summary>
+        /// The page the app goes to once the message is seen; null stays on the page.
+        /// </summary>
+        public Page NextPage { get; set; }
 
         public UserException(string title, string message) : base(message)
         {

@@ -91,8 +91,8 @@ namespace TorvaNia.Base.Views
         }
 
         /// <summary>
-        /// Runs action under the activity indicator. A UserException is shown in a dialog; any
-        /// other exception is logged and shown as a general error under title.
+        /// Runs action under the activity indicator. A UserException is shown in a dialog (then its
+        /// NextPage, if any); any other exception is logged and shown as a general error under title.
         /// </summary>
         public async Task ShowActivityIndicator(Func<Task> action, string title = null, bool show = true)
         {
@@ -107,6 +107,10 @@ namespace TorvaNia.Base.Views
             catch (UserException ex)
             {
                 await ShowAlertAsync(string.IsNullOrEmpty(ex.Title) ? title : ex.Title, ex.Message);
+                if (ex.NextPage != null)
+                {
+                    NavController.SwitchPage(ex.NextPage, true);
+                }
             }
             catch (Exception ex)
             {

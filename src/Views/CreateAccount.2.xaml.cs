@@ -191,6 +191,7 @@ namespace TorvaNia.Base.Views
 
 			TermsOfUse = new UIControls.CheckBox();
 			TermsOfUse.ValueChanged += OnTermsCheckbox_ValueChanged;
+			TermsOfUse.SetBinding(UIControls.CheckBox.CheckedProperty, new Binding("Data.IsAcceptedTOS"));
 			AutomationProperties.SetHelpText(TermsOfUse, Localize("AccountTOS_CheckboxLabel"));
 			AutomationProperties.SetIsInAccessibleTree(TermsOfUse, true);
 			AutomationProperties.SetName(TermsOfUse, Localize("AccountTOS_CheckboxLabel"));

@@ -510,7 +510,7 @@ namespace PharmacyStub
                     Request = Clone(request)
                 };
                 Refills.Add(record);
-                Output($"REFILL {record.iRefillNumber}: Rx {string.Join(", ", request.RxNumbers.Select(r => CleanRx(r.vcRxNumber)))} at {store.nvcStoreName}" +
+                Output($"REFILL {record.iRefillNumber}: Rx {string.Join(", ", request.RxNumbers.Select(r => CleanRx(r.vcRxNumber) + (r.bAutofill ? " (auto-refill)" : "")))} at {store.nvcStoreName}" +
                        (request.dtPickupTime.HasValue ? ", pickup " + request.dtPickupTime.Value.ToString("ddd MMM d h:mm tt") : ""));
                 return Ok(record.iRefillNumber, "Your refill request was received");
             }
@@ -532,8 +532,9 @@ namespace PharmacyStub
 
                 var record = new TransferRecord { iTransferNumber = nextTransferNumber++, dtReceived = Clock(), Transfer = transfer };
                 Transfers.Add(record);
-                Output($"TRANSFER {record.iTransferNumber}: from {FormatPhone(Digits(transfer.vcStorePhone))} to {store.nvcStoreName}" +
-                       $", photo {(transfer.bTransferImage?.Length ?? 0)} bytes");
+                var contact = Contacts[NormaliseId(transfer.idContact)];
+                Output($"TRANSFER {record.iTransferNumber}: {contact.nvcFirstName} {contact.nvcLastName} from {FormatPhone(Digits(transfer.vcStorePhone))} to {store.nvcStoreName}" +
+                       $", Rx {transfer.vcOriginatingRxNumber}, photo {(transfer.bTransferImage?.Length ?? 0)} bytes");
                 return Ok(record.iTransferNumber, "Your transfer request was received");
             }
         }
@@ -694,7 +695,8 @@ namespace PharmacyStub
             nvcFirstName = p.nvcFirstName,
             nvcLastName = p.nvcLastName,
             dtDOB = p.dtDOB,
-            primaryPhone = p.primaryPhone,
+            // The whole number only once the account has validated the patient.
+            primaryPhone = p.iActivated || p.primaryPhone == null ? p.primaryPhone : p.primaryPhone.Substring(Math.Max(0, p.primaryPhone.Length - 4)),
             iActivated = p.iActivated,
             isMobile = p.isMobile,
             isSMS = p.isSMS
@@ -722,7 +724,7 @@ namespace PharmacyStub
         static T Clone<T>(T value) => JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value));
 
         public static ApiResponse<T> Ok<T>(T data, string message = null) =>
-            new ApiResponse<T> { data = data, success = true, message = message };
+            new ApiResponse<T> { data = data, success = true, errorMessage = message };
 
         public static ApiResponse<T> Fail<T>(string errorMessage, int errorCode = FailureCode) =>
             new ApiResponse<T> { error = true, errorCode = errorCode, errorMessage = errorMessage };

@@ -3,7 +3,8 @@
 // really sent: the SMS and e-mails it would send are written to its output as "SMS to <phone>: ..."
 // and "EMAIL to <addr>: ..." lines and kept in PharmacyState.Messages.
 // Every endpoint answers HTTP 200 with an ApiResponse<T> JSON body (Newtonsoft.Json, the app's
-// serializer): success = true with data, or error = true with errorCode / errorMessage; a request
+// serializer): success = true with data (and any text in errorMessage, where the app reads it),
+// or error = true with errorCode / errorMessage; a request
 // naming an unknown or expired user token answers errorCode -122 ("Session expired").
 // Run: dotnet run --project stubs/PharmacyServer   (listens on PHARMACY_SERVER_URL or
 // http://127.0.0.1:5080; PHARMACY_SERVER_SEED names another seed file).

@@ -89,16 +89,18 @@ namespace TorvaNia.Tests
             TextScreen.Type("Username", "jodoe");
             TextScreen.Type("Password", "Passw0rd1");
             TextScreen.Type("Confirm", "Passw0rd1");
-            TextScreen.Tap("Select a Store");
-            TextScreen.Type("Find a Store", "Riverton");
-            TextScreen.Tap("button: Search");
-            TextScreen.Tap("row: Riverside Pharmacy");
             TextScreen.Tap("button: Create Account");
             Alert("Please enter a valid birth date");
             TextScreen.Type("Birth Date", "01021990");
             TextScreen.Tap("button: Create Account");
             Alert("Please accept the Terms of Use");
             TextScreen.Tap("I accept");
+            TextScreen.Tap("Select a Store");
+            TextScreen.Type("Find a Store", "Riverton");
+            TextScreen.Tap("button: Search");
+            TextScreen.Tap("row: Riverside Pharmacy");
+            // The form comes back with the box as the model holds it.
+            Assert.True(TextScreen.Find("[x] I accept") > 0, TextScreen.Render());
             TextScreen.Tap("button: Create Account");
             Assert.Equal("201", TestApp.Server.FindAccount("jodoe")?.vcCompanyStoreID);
             Assert.Equal("jodoe", AccountController.UserInfo?.vcUsername);
@@ -129,11 +131,15 @@ namespace TorvaNia.Tests
         }
 
         [Fact]
-        public void PasswordResetChecksEachFieldThenSetsTheNewPassword()
+        public void PasswordResetChecksEachFieldThenSetsTheNewPasswordAndSignsOut()
         {
             TestApp.Start();
             TextScreen.Tap("My Prescriptions");
             TextScreen.Tap("Forgot username or password?");
+            Assert.IsType<PasswordRecovery>(TextScreen.CurrentPage);
+            TextScreen.Back();
+            SignIn("demo", "Password1!");
+            Menu("Reset Password");
             TextScreen.Tap("button: Reset Password");
             Alert("Please fill in all required fields.");
             TextScreen.Type("Username", "demo");
@@ -156,6 +162,11 @@ namespace TorvaNia.Tests
             TextScreen.Tap("button: Reset Password");
             Alert("Your password has been reset.");
             Assert.Equal("NewPass1", TestApp.Server.FindAccount("demo").vcPassword);
+            // The reset ended the session: the user signs in again with the new password.
+            Alert("Session timed out.");
+            Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
+            SignIn("demo", "NewPass1");
+            Assert.IsType<PatientList>(TextScreen.CurrentPage);
         }
 
         [Fact]

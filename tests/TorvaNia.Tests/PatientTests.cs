@@ -78,6 +78,8 @@ namespace TorvaNia.Tests
             TestApp.Start();
             SignIn();
             TextScreen.Tap("Sam Morgan");
+            // The server sends only the last four digits of a patient not yet verified.
+            Assert.True(TextScreen.Shows("ending in: 0002."), TextScreen.Render());
             TextScreen.Tap("button: Cancel");
             WaitUntil(() => !TextScreen.Shows("Verify Patient"));
 
@@ -219,13 +221,27 @@ namespace TorvaNia.Tests
         }
 
         [Fact]
-        public void AServerRefusalIsShown()
+        public void AnEndedSessionSignsOutToTheSignInPage()
         {
             TestApp.Start();
             SignIn();
-            TestApp.Server.ExpireAllSessions();
-            TextScreen.Tap("Alex Morgan");
-            WaitUntil(() => TextScreen.Shows("Session expired"));
+            void SignedOut(Action call)
+            {
+                TestApp.Server.ExpireAllSessions();
+                call();
+                WaitUntil(() => TextScreen.Shows("Session timed out."));
+                TextScreen.Tap("OK");
+                WaitFor<AccountLogin>();
+                Assert.Null(AccountController.UserInfo);
+                TextScreen.Type("Username", "demo");
+                TextScreen.Type("Password", "Password1!");
+                TextScreen.Tap("button: Sign In");
+                WaitFor<PatientList>();
+            }
+            SignedOut(() => TextScreen.Tap("Alex Morgan"));
+            SignedOut(() => { TextScreen.Tap(TextScreen.Find("Sam Morgan") + 1); TextScreen.Tap("button: Yes"); });
+            SignedOut(() => { TextScreen.Tap("Sam Morgan"); TextScreen.Type("Enter the PIN", "123456"); TextScreen.Tap("Submit"); });
+            Assert.NotNull(Patient("Sam"));
         }
     }
 }

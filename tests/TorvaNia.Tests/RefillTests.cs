@@ -1,4 +1,5 @@
 extern alias server;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using TorvaNia.Base.Controllers;
@@ -37,6 +38,8 @@ namespace TorvaNia.Tests
         public void RefillTileSendsTheRefill()
         {
             TestApp.Start();
+            var output = new List<string>();
+            TestApp.Server.Output = output.Add;
             // The home tile, not the banner that also starts with "Refill".
             TextScreen.Tap(int.Parse(Regex.Match(TextScreen.Render(), @"\[(\d+)\] tap: Refill\r?$", RegexOptions.Multiline).Groups[1].Value));
             TextScreen.Type("Rx Number", "12ab");
@@ -73,6 +76,7 @@ namespace TorvaNia.Tests
             Assert.Equal("101", sent.vcCompanyStoreID);
             Assert.Equal(TestApp.Server.GetPickupTimes("101").data.PickupTimes[1], sent.dtPickupTime);
             Assert.True(TextScreen.Shows("1234567 (Auto-refill)"), TextScreen.Render());
+            Assert.Contains(output, line => line.Contains("Rx 1234567 (auto-refill), 1234568 at Main Street Pharmacy"));
             TextScreen.Tap("Return Home");
             Assert.IsType<RootPage>(TextScreen.CurrentPage);
         }
@@ -86,6 +90,10 @@ namespace TorvaNia.Tests
             TextScreen.Type("Find a Store", "Riverton");
             TextScreen.Tap("Search");
             TextScreen.Tap("Riverside");
+            // Another store: its own pickup time comes again before the review.
+            Assert.IsType<RefillPickupTime>(TextScreen.CurrentPage);
+            Pick(0);
+            TextScreen.Tap("Continue");
             Assert.True(TextScreen.Shows("Riverside"), TextScreen.Render());
             TextScreen.Tap("Contact Information");
             TextScreen.Type("Last Name", "Lee");
@@ -137,14 +145,29 @@ namespace TorvaNia.Tests
         }
 
         [Fact]
-        public void RefusedRefillStaysOnTheReview()
+        public void RefusedRefillStaysOnTheReviewAndAnEndedSessionSignsOut()
         {
             TestApp.Start();
             Show(AtReview("1234570"));
             TextScreen.Tap("Submit");
             Assert.True(TextScreen.Shows("Rx 1234570 has no refills left"), TextScreen.Render());
             Assert.IsType<RefillReview>(TextScreen.CurrentPage);
+            TextScreen.Tap("OK");
+            // Back a step and forward again: the review comes again, nothing is sent.
+            TextScreen.Back();
+            TextScreen.Tap("Continue");
+            Assert.IsType<RefillReview>(TextScreen.CurrentPage);
             Assert.Empty(TestApp.Server.Refills);
+
+            var login = TestApp.Server.Login(new server::TorvaNia.RxWebApi.LoginRequest { vcUsername = "demo", vcPassword = "Password1!" }).data;
+            AccountController.UserInfo = new UserAccount { idUserToken = login.idUserToken, vcUsername = login.vcUsername };
+            Show(AtReview("1234567"));
+            TestApp.Server.ExpireAllSessions();
+            TextScreen.Tap("Submit");
+            Assert.True(TextScreen.Shows("Session timed out."), TextScreen.Render());
+            TextScreen.Tap("OK");
+            Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
+            Assert.Null(AccountController.UserInfo);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Newtonsoft.Json;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.Views;
@@ -120,6 +121,8 @@ namespace TorvaNia.Tests
             TextScreen.Tap("button: OK");
             TextScreen.Type("Mobile", "5550100001");
             TextScreen.Tap("button: Continue");
+            Assert.True(TextScreen.Shows("A confirmation text was sent to (555) 010-0001"), TextScreen.Render());
+            TextScreen.Tap("button: OK");
             Assert.True(ServerSMSEnabled());
             Assert.IsType<Settings>(TextScreen.CurrentPage);
             Assert.True(TextScreen.Shows("Pending: reply") && TextScreen.Find("[x] Receive text messages") > 0, TextScreen.Render());
@@ -144,6 +147,7 @@ namespace TorvaNia.Tests
             Assert.True(TextScreen.Find("[x] Receive text messages") > 0 && ServerSMSEnabled(), TextScreen.Render());
             TextScreen.Tap("[x] Receive text messages");
             TextScreen.Tap("button: Confirm");
+            Assert.True(TextScreen.Shows("Text messages are turned off"), TextScreen.Render());
             Assert.False(ServerSMSEnabled());
             Assert.True(TextScreen.Find("[ ] Receive text messages") > 0, TextScreen.Render());
         }
@@ -167,6 +171,15 @@ namespace TorvaNia.Tests
             Assert.True(TestApp.Logged("dialer: call 5550102000"));
             TextScreen.Tap("button: Send Feedback");
             Assert.True(TestApp.Logged("email: to feedback@example.com"));
+
+            // With no support number, the privacy text and its Call button name the chosen store's phone.
+            HomeController.CompanyInfo.supportNumberRaw = null;
+            Application.Current.Properties["selectStore"] = JsonConvert.SerializeObject(TestApp.Server.SearchStores("Lakeview").data[0]);
+            OpenSettings();
+            TextScreen.Tap("button: Patient Privacy");
+            Assert.True(TextScreen.Shows("call the pharmacy at (555) 010-0301"), TextScreen.Render());
+            TestApp.TapExact("button: Call");
+            Assert.True(TestApp.Logged("dialer: call 5550100301"));
         }
 
         [Fact]
@@ -192,7 +205,7 @@ namespace TorvaNia.Tests
             TextScreen.Tap("button: Delete Account");
             TextScreen.Tap("button: Yes");
             Assert.Null(TestApp.Server.FindAccount("casey"));
-            Assert.True(TextScreen.Shows("Your account has been deleted."), TextScreen.Render());
+            Assert.True(TextScreen.Shows("Your account was deleted"), TextScreen.Render());
             TextScreen.Tap("button: OK");
             Assert.IsType<AccountLogin>(TextScreen.CurrentPage);
             Assert.Null(AccountController.UserInfo);

@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using TorvaNia.Base.Controllers;
 using TorvaNia.Base.Services;
@@ -33,6 +34,8 @@ namespace TorvaNia.Tests
         public void TransferWithScanAndPhotoReachesTheServer()
         {
             TestApp.Start();
+            var output = new List<string>();
+            TestApp.Server.Output = output.Add;
             string photo = Path.Combine(Path.GetTempPath(), "transfer-label.jpg");
             File.WriteAllBytes(photo, new byte[] { 1, 2, 3, 4 });
             Environment.SetEnvironmentVariable("TORVANIA_CAMERA_PHOTO", photo);
@@ -74,6 +77,7 @@ namespace TorvaNia.Tests
                 Assert.Equal(new byte[] { 1, 2, 3, 4 }, sent.bTransferImage);
                 Assert.Equal("2175550123", sent.vcStorePhone);
                 Assert.Equal("Lee", TestApp.Server.Contacts[sent.idContact].nvcLastName);
+                Assert.Contains(output, line => line.Contains("Jamie Lee from (217) 555-0123 to Main Street Pharmacy, Rx RX-7654"));
 
                 TextScreen.Tap("Return Home");
                 Assert.IsType<RootPage>(TextScreen.CurrentPage);
