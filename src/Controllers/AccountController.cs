@@ -257,8 +257,8 @@ namespace TorvaNia.Base.Controllers
         }
 
         /// <summary>
-        /// The answer's data; a failed call becomes a UserException with the server's error (an
-        /// ended session the one of CheckSession, through ErrorText).
+        /// The answer's data; a failed call becomes a UserException with the server's error (for an
+        /// ended session, ErrorText throws CheckSession's).
         /// </summary>
         static T Check<T>(ApiResponse<T> response, string titleKey)
         {
