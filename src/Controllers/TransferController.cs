@@ -202,13 +202,16 @@ namespace TorvaNia.Base.Controllers
                     // A null result means the user left the camera without a photo.
                     if (rxPhoto != null)
                     {
-                        var photoStream = rxPhoto.GetStream();
-                        byte[] buffer = new byte[photoStream.Length];
-                        // A single ReadAsync is used with the full stream length as the count; the
-                        // cast to int limits this to files under 2 GB.
-                        await photoStream.ReadAsync(buffer, 0, (int)photoStream.Length);
+                        using (rxPhoto)
+                        using (var photoStream = rxPhoto.GetStream())
+                        {
+                            byte[] buffer = new byte[photoStream.Length];
+                            // A single ReadAsync is used with the full stream length as the count; the
+                            // cast to int limits this to files under 2 GB.
+                            await photoStream.ReadAsync(buffer, 0, (int)photoStream.Length);
 
-                        return buffer;
+                            return buffer;
+                        }
                     }
                 }
             }

@@ -53,11 +53,11 @@ namespace TorvaNia.Base.Extensions
                 if (text.Length > 2 && text.Length <= 4)
                 {
                     var last = text.Substring(2);
-                    return text.Replace(last, new string('*', last.Length));
+                    return text.Substring(0, 2) + new string('*', last.Length);
                 }
 
                 var hidden = text.Substring(2, text.Length - 4);
-                return text.Replace(hidden, new string('*', hidden.Length));
+                return text.Substring(0, 2) + new string('*', hidden.Length) + text.Substring(text.Length - 2);
             }
 
             try

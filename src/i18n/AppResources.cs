@@ -91,7 +91,7 @@ namespace TorvaNia.Base.i18n
                     {
                         foreach (XElement element in elements)
                         {
-                            resources.AddOrUpdate(element.Attribute("name").Value, element.Value, (key, value) => value);
+                            resources.AddOrUpdate(element.Attribute("name").Value, element.Value, (key, value) => element.Value);
                         }
                     }
                 }

@@ -75,7 +75,7 @@ namespace Plugin.Media.Abstractions
 
     // A photo on disk. GetStream opens the file afresh on each call (a FileStream, so Length
     // works); a file that does not exist throws FileNotFoundException there.
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         public MediaFile(string path)
         {
@@ -87,6 +87,13 @@ namespace Plugin.Media.Abstractions
         public Stream GetStream()
         {
             return new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.Read);
+        }
+
+        /// <summary>
+        /// Holds only the path; each stream GetStream hands out is its caller's to dispose.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }
