@@ -73,10 +73,14 @@ namespace TorvaNia.Base.Views
 
         /// <summary>
         /// Drives the visibility of the biometric icon and its subtitle through the binding set in
-        /// OnPageRefreshed. It has no change notification, so a value set after an await only shows
-        /// once the binding is evaluated again.
+        /// OnPageRefreshed. It notifies the binding, so a value set after an await still shows.
         /// </summary>
-        public bool FingerPrintEligible { get; set; }
+        public bool FingerPrintEligible
+        {
+            get => fingerPrintEligible;
+            set { fingerPrintEligible = value; OnPropertyChanged(); }
+        }
+        bool fingerPrintEligible;
 
         private async void SetFingerPrintButton()
         {

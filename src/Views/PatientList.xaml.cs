@@ -228,7 +228,7 @@ namespace TorvaNia.Base.Views
 
                 await ShowActivityIndicator(async () =>
                 {
-                    var prescriptions = await AccountController.ShowPrescriptions(patient);
+                    var prescriptions = NavController.CurrentProcess.Title == "VaccineHistory" ? await AccountController.ShowVaccinations(patient) : await AccountController.ShowPrescriptions(patient);
                     NavController.SwitchPage(prescriptions);
                 }, null, false);
 

@@ -67,9 +67,9 @@ namespace TorvaNia.Base.Views
         {
             get
             {
-                Analytics.LogInfo("Transfer_scanner", "User clicked scanner");
                 return new Command(() =>
                 {
+                    Analytics.LogInfo("Transfer_scanner", "User clicked scanner");
                     // Scanning starts only when IsScandit has been set; otherwise tapping the icon
                     // does nothing.
                     if(IsScandit)
@@ -104,9 +104,9 @@ namespace TorvaNia.Base.Views
         {
             get
             {
-                Analytics.LogInfo("Transfer_camera", "User clicked camera");
                 return new Command(async() =>
                 {
+                    Analytics.LogInfo("Transfer_camera", "User clicked camera");
                     // Once a photo exists, tapping the camera box opens the review screen instead
                     // of taking another photo.
                     if(Data.ImageTransfer.HasTransferImage)
@@ -137,11 +137,10 @@ namespace TorvaNia.Base.Views
                 CameraBoxControl.InstructionText = AppResources.Get("CameraBoxView_InstructionAfter");
                 CameraBoxControl.IsAfter = true;
 
-                // The stream is created once and returned by the factory on every call, so the
-                // image source can only read from the same stream instance each time it loads.
-                var stream = new System.IO.MemoryStream(Data.ImageTransfer.bTransferImage);
+                // The factory makes a new stream on every call, so the image source can load the
+                // photo again each time it needs to.
                 CameraBoxControl.IconSource = ImageSource.FromStream(() => {
-                    return stream;
+                    return new System.IO.MemoryStream(Data.ImageTransfer.bTransferImage);
                 });
             }
             else

@@ -20,11 +20,8 @@ namespace TorvaNia.Base.Views
 
 			TitleBar.TitleBarText = "Transfer Rx";
 
-			// The stream is created once and the lambda returns that same instance, so the image
-			// can be loaded from it only once; a reload reads from the end.
-			var photoData = new MemoryStream(data.ImageTransfer.bTransferImage);
-
-			ReviewPhoto.Source = ImageSource.FromStream(() => photoData);
+			// The lambda makes a new stream on every call, so the image can be loaded again.
+			ReviewPhoto.Source = ImageSource.FromStream(() => new MemoryStream(data.ImageTransfer.bTransferImage));
 
 			// Height equals screen width, so with Fill the photo is drawn square.
 			ReviewPhoto.HeightRequest = Services.Screen.Width;
@@ -49,8 +46,11 @@ namespace TorvaNia.Base.Views
 			
 			if (Plugin.Media.CrossMedia.Current.IsCameraAvailable && Plugin.Media.CrossMedia.Current.IsTakePhotoSupported)
 			{
-				// If the camera is unavailable, the old photo is kept unchanged.
-				Data.ImageTransfer.bTransferImage = await TransferController.TakeTransferPhoto();
+				// If the camera is unavailable or the user leaves it without a photo, the old photo is
+				// kept unchanged.
+				var photo = await TransferController.TakeTransferPhoto();
+				if (photo.Length > 0)
+					Data.ImageTransfer.bTransferImage = photo;
 			}
 
 			NavController.SwitchPage(TransferController.GetNextPage(Data));

@@ -163,7 +163,6 @@ namespace TorvaNia.Tests
         public void VaccineHistoryShowsVaccinationsOrTheNotice()
         {
             TestApp.Start();
-            Patient("Sam").iActivated = true;
             SignIn("VaccineHistory");
             Assert.Equal(-1, TextScreen.Find("Add Patient"));
             TextScreen.Tap("Alex Morgan");
@@ -171,8 +170,16 @@ namespace TorvaNia.Tests
             Assert.True(TextScreen.Shows("Influenza (flu) 2026-2027"), TextScreen.Render());
             var spoken = TextScreen.OnMain(() => AutomationProperties.GetName(VaccinePatientDetails.VaccinesView.Children.OfType<VaccinePatientDetailsItem>().First()));
             Assert.Contains("born April 12, 1980", spoken);
+            // Sam is verified by PIN here, then his vaccinations open, as for a verified patient.
             ShowPatients();
             TextScreen.Tap("Sam Morgan");
+            TextScreen.Tap("button: Send PIN");
+            WaitUntil(() => TestApp.Server.LastMessageTo("5550100002") != null);
+            TextScreen.Tap("Sam Morgan");
+            TextScreen.Type("Enter the PIN", TestApp.Server.LastMessageTo("5550100002").Split(' ').Last());
+            TextScreen.Tap("Submit");
+            WaitUntil(() => TextScreen.Shows("The patient has been verified."));
+            TextScreen.Tap("OK");
             WaitFor<VaccinePatientDetails>();
             Assert.True(TextScreen.Shows("No vaccinations on record."), TextScreen.Render());
         }

@@ -59,6 +59,8 @@ namespace TorvaNia.Tests
                 TextScreen.Tap("Tap to take a photo");
                 Assert.True(TextScreen.Shows("image: (stream)"), TextScreen.Render());
                 TextScreen.Tap("Tap to retake");
+                // Leaving the camera on a retake keeps the photo already taken.
+                Environment.SetEnvironmentVariable("TORVANIA_CAMERA_PHOTO", null);
                 TextScreen.Tap("Retake");
                 TextScreen.Tap("Tap to retake");
                 TextScreen.Tap("Use Photo");
