@@ -11,8 +11,8 @@ namespace TorvaNia.Base.UIControls
 {
     public partial class BannerCarouselView : ContentView
     {
-        public static readonly BindableProperty IsBottomDatePropertyName = BindableProperty.Create(nameof(IsBottomDate), typeof(bool), typeof(bool), false, BindingMode.OneWay);
-        public static readonly BindableProperty IsCustomPipPropertyName = BindableProperty.Create(nameof(IsCustomPip), typeof(bool), typeof(bool), false, BindingMode.OneWay);
+        public static readonly BindableProperty IsBottomDatePropertyName = BindableProperty.Create(nameof(IsBottomDate), typeof(bool), typeof(BannerCarouselView), false, BindingMode.OneWay);
+        public static readonly BindableProperty IsCustomPipPropertyName = BindableProperty.Create(nameof(IsCustomPip), typeof(bool), typeof(BannerCarouselView), false, BindingMode.OneWay);
 
         public bool IsBottomDate
         {

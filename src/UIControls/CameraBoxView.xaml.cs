@@ -12,7 +12,7 @@ namespace TorvaNia.Base.UIControls {
             BindableProperty.Create(
                 nameof(ClickCommand),
                 typeof(Command),
-                typeof(SelectedStoreView),
+                typeof(CameraBoxView),
                 default(Command),
                 BindingMode.OneWay);
 

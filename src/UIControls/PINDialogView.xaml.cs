@@ -44,15 +44,16 @@ namespace TorvaNia.Base.UIControls
             Patient = patient;
 
             // An empty or whitespace phone gives an empty suffix, so the message names no number.
-            string lastFourDigitsOfPhoneNumber = !string.IsNullOrWhiteSpace(patient.primaryPhone) ? string.Format(", ending in: {0}", patient.primaryPhone) : string.Empty;
+            string lastFourDigitsOfPhoneNumber = !string.IsNullOrWhiteSpace(patient.primaryPhone) ? string.Format(", ending in: {0}", patient.primaryPhone.Substring(Math.Max(0, patient.primaryPhone.Length - 4))) : string.Empty;
 
             PINDialogWillBeSent.Text = string.Format(AppResources.Get("Account_PinWillBeSent"), lastFourDigitsOfPhoneNumber);
 
             ShowCheckbox = Pin.isShowSMSCheckbox;
+            // Shown or hidden on each call, as one page's dialog serves each patient in turn.
+            smsCheckBox.IsVisible = Pin.isShowSMSCheckbox;
+            smsCheckBoxLabel.IsVisible = Pin.isShowSMSCheckbox;
             if (Pin.isShowSMSCheckbox)
             {
-                smsCheckBox.IsVisible = true;
-                smsCheckBoxLabel.IsVisible = true;
                 // Seeds optInToSMS from the checkbox's current state, so a value carried over from
                 // an earlier showing is kept until the box changes.
                 Pin.optInToSMS = smsCheckBox.Checked;
@@ -106,9 +107,7 @@ namespace TorvaNia.Base.UIControls
             // Writing the cleaned text back raises TextChanged again. The second pass finds
             // nothing left to clean and stops.
             entry.Text = Validator.Instance.PhoneNumber.Clean(text);
-            // An empty entry leaves the previous vcPIN in place.
-            if (entry.Text.Length == 0)
-                return;
+            // An emptied entry empties vcPIN too, so no earlier PIN is submitted.
             Pin.vcPIN = entry.Text;
         }
 

@@ -8,6 +8,6 @@ namespace TorvaNia.Base.UIControls
         /// <summary>
         /// The default record is created once and shared by every control using this property.
         /// </summary>
-        public static BindableProperty PrescriptionProperty = BindableProperty.Create("Prescription", typeof(PatientProfileHistory), typeof(PrescriptionItem), new PatientProfileHistory());
+        public static BindableProperty PrescriptionProperty = BindableProperty.Create("Prescription", typeof(PatientProfileHistory), typeof(PrescriptionHistoryItem), new PatientProfileHistory());
     }
 }

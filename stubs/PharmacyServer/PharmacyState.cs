@@ -384,7 +384,7 @@ namespace PharmacyStub
                 if (phone.Length == 0) return Fail<bool>("There is no phone number on file for this patient. Please call the pharmacy.");
 
                 patient.vcPIN = random.Next(100000, 1000000).ToString();
-                patient.isSMS = info.optInToSMS;
+                patient.isSMS |= info.optInToSMS;
                 Send("SMS", phone, $"Your {CompanyName} PIN for {patient.nvcFirstName} is {patient.vcPIN}");
                 return Ok(true, "A PIN was sent to the phone ending in " + phone.Substring(Math.Max(0, phone.Length - 4)));
             }
@@ -403,7 +403,7 @@ namespace PharmacyStub
 
                 patient.iActivated = true;
                 patient.vcPIN = null;
-                patient.isSMS = info.optInToSMS;
+                patient.isSMS |= info.optInToSMS;
                 return Ok(true, "The patient was verified");
             }
         }

@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using TorvaNia.Base.Controllers;
@@ -76,10 +77,20 @@ namespace TorvaNia.Tests
         public void PinDialogCancelsSendsAndValidates()
         {
             TestApp.Start();
+            TestApp.Server.FindAccount("demo").Patients.Add(new server::PharmacyStub.PatientRecord { idPatientToken = Guid.NewGuid(), nvcFirstName = "Kim", nvcLastName = "Morgan", primaryPhone = "5550100009" });
             SignIn();
             TextScreen.Tap("Sam Morgan");
             // The server sends only the last four digits of a patient not yet verified.
             Assert.True(TextScreen.Shows("ending in: 0002."), TextScreen.Render());
+            // A screen reader names each button by its own text.
+            IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+            var spoken = TextScreen.OnMain(() => All(TextScreen.CurrentPage).OfType<Button>().Where(b => b.Text is "Submit" or "Send PIN").Select(AutomationProperties.GetName).ToList());
+            Assert.Equal(new[] { "Submit", "Send PIN" }, spoken);
+            TextScreen.Tap("button: Cancel");
+            WaitUntil(() => !TextScreen.Shows("Verify Patient"));
+            // The same dialog then serves a patient with no mobile number: no text message box.
+            TextScreen.Tap("Kim Morgan");
+            Assert.False(TextScreen.Shows("Send me text message alerts"), TextScreen.Render());
             TextScreen.Tap("button: Cancel");
             WaitUntil(() => !TextScreen.Shows("Verify Patient"));
 
