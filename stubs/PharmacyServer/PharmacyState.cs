@@ -695,8 +695,7 @@ namespace PharmacyStub
             nvcFirstName = p.nvcFirstName,
             nvcLastName = p.nvcLastName,
             dtDOB = p.dtDOB,
-            // The whole number only once the account has validated the patient.
-            primaryPhone = p.iActivated || p.primaryPhone == null ? p.primaryPhone : p.primaryPhone.Substring(Math.Max(0, p.primaryPhone.Length - 4)),
+            primaryPhone = p.primaryPhone,
             iActivated = p.iActivated,
             isMobile = p.isMobile,
             isSMS = p.isSMS

@@ -80,7 +80,7 @@ namespace TorvaNia.Tests
             TestApp.Server.FindAccount("demo").Patients.Add(new server::PharmacyStub.PatientRecord { idPatientToken = Guid.NewGuid(), nvcFirstName = "Kim", nvcLastName = "Morgan", primaryPhone = "5550100009" });
             SignIn();
             TextScreen.Tap("Sam Morgan");
-            // The server sends only the last four digits of a patient not yet verified.
+            // The dialog names only the phone's last four digits.
             Assert.True(TextScreen.Shows("ending in: 0002."), TextScreen.Render());
             // A screen reader names each button by its own text.
             IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
