@@ -11,18 +11,18 @@ namespace TorvaNia.Base.UIControls
 {
     public partial class BannerCarouselView : ContentView
     {
-        public static readonly BindableProperty IsBottomDatePropertyName = BindableProperty.Create(nameof(IsBottomDate), typeof(bool), typeof(BannerCarouselView), false, BindingMode.OneWay);
-        public static readonly BindableProperty IsCustomPipPropertyName = BindableProperty.Create(nameof(IsCustomPip), typeof(bool), typeof(BannerCarouselView), false, BindingMode.OneWay);
+        public static readonly BindableProperty IsBottomDateProperty = BindableProperty.Create(nameof(IsBottomDate), typeof(bool), typeof(BannerCarouselView), false, BindingMode.OneWay);
+        public static readonly BindableProperty IsCustomPipProperty = BindableProperty.Create(nameof(IsCustomPip), typeof(bool), typeof(BannerCarouselView), false, BindingMode.OneWay);
 
         public bool IsBottomDate
         {
             get
             {
-                return (bool)GetValue(IsBottomDatePropertyName);
+                return (bool)GetValue(IsBottomDateProperty);
             }
             set
             {
-                SetValue(IsBottomDatePropertyName, value);
+                SetValue(IsBottomDateProperty, value);
             }
         }
 
@@ -30,11 +30,11 @@ namespace TorvaNia.Base.UIControls
         {
             get
             {
-                return (bool)GetValue(IsCustomPipPropertyName);
+                return (bool)GetValue(IsCustomPipProperty);
             }
             set
             {
-                SetValue(IsCustomPipPropertyName, value);
+                SetValue(IsCustomPipProperty, value);
             }
         }
 

@@ -207,12 +207,12 @@ namespace TorvaNia.Base.Views
                     return;
                 }
 
-                var validateOk = await AccountController.ValidatePatientPIN(pin);
-                if (validateOk.error)
+                var response = await AccountController.ValidatePatientPIN(pin);
+                if (response.error)
                 {
                     // Prefers errorMessage, then message, then a generic text, so an empty server
                     // reply still shows something.
-                    var errorMsg = string.IsNullOrEmpty(validateOk.errorMessage) ? validateOk.message : validateOk.errorMessage;
+                    var errorMsg = string.IsNullOrEmpty(response.errorMessage) ? response.message : response.errorMessage;
                     if (string.IsNullOrEmpty(errorMsg))
                         errorMsg = AppResources.Get("Account_ValidateFail");
                     await ShowAlertAsync(AppResources.Get("Account_ValidateFailTitle"), errorMsg);
@@ -228,8 +228,8 @@ namespace TorvaNia.Base.Views
 
                 await ShowActivityIndicator(async () =>
                 {
-                    var prescriptions = NavController.CurrentProcess.Title == "VaccineHistory" ? await AccountController.ShowVaccinations(patient) : await AccountController.ShowPrescriptions(patient);
-                    NavController.SwitchPage(prescriptions);
+                    var page = NavController.CurrentProcess.Title == "VaccineHistory" ? await AccountController.ShowVaccinations(patient) : await AccountController.ShowPrescriptions(patient);
+                    NavController.SwitchPage(page);
                 }, null, false);
 
             });
@@ -237,8 +237,8 @@ namespace TorvaNia.Base.Views
 
         void AddPatient_Clicked(object sender, EventArgs e) 
         {
-            var processes = AccountController.ShowAddPatient();
-            NavController.SwitchPage(processes);
+            var page = AccountController.ShowAddPatient();
+            NavController.SwitchPage(page);
         }
 
         void Logout_Clicked(object sender, System.EventArgs e)

@@ -87,8 +87,8 @@ namespace TorvaNia.Base.Views
                 if (Model != null && Model.Settings != null)
                 {
                     // A missing smsconfirmed key or a null Model or Settings reads as unconfirmed.
-                    var hasSMSEnabled = Model.Settings.ContainsKey("smsconfirmed");
-                    if (hasSMSEnabled)
+                    var hasSMSConfirmed = Model.Settings.ContainsKey("smsconfirmed");
+                    if (hasSMSConfirmed)
                     {
                         result = SafeConvert.ToBool(Model.Settings["smsconfirmed"]);
                     }

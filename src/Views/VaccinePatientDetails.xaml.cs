@@ -81,14 +81,14 @@ namespace TorvaNia.Base.Views
                 }
                 else
                 {
-                    var noVaccinesHistoryLabel = new Label()
+                    var historyStatementLabel = new Label()
                     {
                         Text = AppResources.Get("VaccineItem_HistoryStatement"),
                         Margin = new Thickness(10),
                         HorizontalOptions = LayoutOptions.Center,
                         Style = (Style)Application.Current.Resources["BaseLabel"]
                     };
-                    VaccinesView.Children.Add(noVaccinesHistoryLabel);
+                    VaccinesView.Children.Add(historyStatementLabel);
 
                     // With spacing 1, the light gray background shows through the gaps as thin
                     // separators between the rows.
@@ -128,8 +128,8 @@ namespace TorvaNia.Base.Views
                 {
                     // Validation decides which page to return to; that page is then passed to the
                     // navigation switch.
-                    var validatePatient = await AccountController.Validate(false);
-                    NavController.SwitchPage(validatePatient, false, 1);
+                    var page = await AccountController.Validate(false);
+                    NavController.SwitchPage(page, false, 1);
                 });
             }
             // Returning true stops the default back handling, because navigation was done here.
