@@ -308,8 +308,7 @@ namespace TorvaNia.Base.Controllers
             {
                 if (ControllerManifest.TryGetValue(controllerId, out Type controller) && controller != null)
                 {
-                    var instance = (IAppProcessController)Activator.CreateInstance(controller);
-                    return instance;
+                    return (IAppProcessController)Activator.CreateInstance(controller);
                 }
             }
             catch (Exception ex)

@@ -1,11 +1,9 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Threading;
 using System.Threading.Tasks;
 using TorvaNia.Base.Services;
 using TorvaNia.RxWebApi;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 using AppResources = TorvaNia.Base.i18n.AppResources;
 
@@ -60,15 +58,6 @@ namespace TorvaNia.Base.UIControls
             }
             SetupIdNumber();
 
-            Frame popupFrame = new Frame
-            {
-                HorizontalOptions = LayoutOptions.Center,
-                WidthRequest = 300,
-                VerticalOptions = LayoutOptions.Center,
-                HeightRequest = 300,
-                BackgroundColor = Color.White
-            };
-
             ThreadsControl.EnsureUIThread(() =>
             {
                 IsVisible = true;
@@ -103,10 +92,9 @@ namespace TorvaNia.Base.UIControls
             Entry entry = (Entry)sender;
             if (entry == null)
                 return;
-            string text = args.NewTextValue;
             // Writing the cleaned text back raises TextChanged again. The second pass finds
             // nothing left to clean and stops.
-            entry.Text = Validator.Instance.PhoneNumber.Clean(text);
+            entry.Text = Validator.Instance.PhoneNumber.Clean(args.NewTextValue);
             // An emptied entry empties vcPIN too, so no earlier PIN is submitted.
             Pin.vcPIN = entry.Text;
         }

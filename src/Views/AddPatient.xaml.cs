@@ -79,14 +79,12 @@ namespace TorvaNia.Base.Views
 				// DOB.Text is converted only after the birth date check passes.
 				Data.DOB = DOB.Text.ToDateTime();
 
-				// addSuccess is never read, so the page moves on whatever AddPatient returns.
-				bool addSuccess = await AccountController.AddPatient(Data);
+				// AddPatient's result is not read, so the page moves on whatever it returns.
+				await AccountController.AddPatient(Data);
 
 				// The account is validated again without biometrics so the patients page is rebuilt,
 				// including the new patient.
-				Page model = await AccountController.Validate(useBiometric: false);
-
-				NavController.SwitchPage(model);
+				NavController.SwitchPage(await AccountController.Validate(useBiometric: false));
 
 
 			}, AppResources.Get("CreateAccount_AlertTitle"));
@@ -96,8 +94,7 @@ namespace TorvaNia.Base.Views
 		{
 			await ShowActivityIndicator(async () =>
 			{
-				Page model = await AccountController.Validate(useBiometric: false);
-				NavController.SwitchPage(model, false);
+				NavController.SwitchPage(await AccountController.Validate(useBiometric: false), false);
 
 			});
 		}
@@ -106,8 +103,7 @@ namespace TorvaNia.Base.Views
 		{
 			await ShowActivityIndicator(async () =>
 			{
-				Page model = await AccountController.Validate(useBiometric: false);
-				NavController.SwitchPage(model, false);
+				NavController.SwitchPage(await AccountController.Validate(useBiometric: false), false);
 
 			});
 			// Returning true marks the back action as handled by this page, which navigates to

@@ -69,7 +69,7 @@ namespace TorvaNia.Base.Views
         protected virtual async Task<bool> OnBackActionAsync()
         {
             NavController.GoHome();
-            return await Task.FromResult(true);
+            return true;
         }
 
         protected override bool OnBackButtonPressed()

@@ -2,7 +2,6 @@ using TorvaNia.Base.i18n;
 using TorvaNia.Base.Services;
 using TorvaNia.Base.UIControls;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 namespace TorvaNia.Base.Views
 {
 	public partial class CreateAccount : BasePage
@@ -262,7 +261,7 @@ namespace TorvaNia.Base.Views
 		private static string Localize(string key)
 		{
 			// Reuses the AppText markup extension outside XAML; it is given no service provider.
-			return (string)((IMarkupExtension)new AppText { Text = key }).ProvideValue(null);
+			return (string)new AppText { Text = key }.ProvideValue(null);
 		}
 
 		private T Resource<T>(string key)

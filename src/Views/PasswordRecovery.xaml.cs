@@ -71,7 +71,7 @@ namespace TorvaNia.Base.Views
 								// Only the cleaned phone value is sent; the other fields go as
 								// typed. The returned status is not checked, so success is shown
 								// whenever the call returns without throwing.
-								String sStatus = await AccountController.SubmitPasswordReset(UserName.Text, Email.Text, LastName.Text, sPhone, ZipCode.Text, Password.Text);
+								await AccountController.SubmitPasswordReset(UserName.Text, Email.Text, LastName.Text, sPhone, ZipCode.Text, Password.Text);
 								await ShowAlertAsync(AppResources.Get("RecoverPassword_AlertTitle"), AppResources.Get("RecoverPassword_Success"));
 								NavController.SwitchPage(await AccountController.Validate(false), true);
 							}

@@ -6,7 +6,6 @@ using TorvaNia.Base.UIControls;
 using TorvaNia.Base.Views;
 using TorvaNia.Base.i18n;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace TorvaNia.Base.Views {
 	public partial class RefillReview : BasePage {
@@ -336,7 +335,7 @@ namespace TorvaNia.Base.Views {
 		}
 
 		private static string Localize(string key) {
-			return (string)((IMarkupExtension)new AppText { Text = key }).ProvideValue(null);
+			return (string)new AppText { Text = key }.ProvideValue(null);
 		}
 	}
 }

@@ -74,7 +74,7 @@ namespace TorvaNia.Base.Views
                     // only.
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Absolute) });
                     grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-                    grid.BackgroundColor = (Color)Application.Current.Resources[FormStyleConsts.FormBackgroundColor]; ;
+                    grid.BackgroundColor = (Color)Application.Current.Resources[FormStyleConsts.FormBackgroundColor];
                     grid.Padding = 10;
 
                     var texto = new Label
@@ -92,12 +92,10 @@ namespace TorvaNia.Base.Views
                 // The closing line uses the row background, not the separator colour.
                 var line = new BoxView();
                 line.HeightRequest = 1;
-                line.BackgroundColor = (Color)Application.Current.Resources[FormStyleConsts.FormBackgroundColor]; ;
+                line.BackgroundColor = (Color)Application.Current.Resources[FormStyleConsts.FormBackgroundColor];
                 scrollM.Children.Add(line);
 
-                ScrollView sView = new ScrollView { Content = scrollM };
-
-                return sView;
+                return new ScrollView { Content = scrollM };
             }
         }
         /// <summary>

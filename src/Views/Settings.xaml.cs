@@ -409,7 +409,7 @@ namespace TorvaNia.Base.Views
 
         void Feedback_Clicked(object sender, EventArgs e)
         {
-           var b = TorvaNia.Base.Services.MiscUtils.LeaveFeedbackEmail();
+           TorvaNia.Base.Services.MiscUtils.LeaveFeedbackEmail();
         }
 
         async void Login_Clicked(object sender, EventArgs e)
@@ -517,8 +517,7 @@ namespace TorvaNia.Base.Views
                 NavController.SwitchPage(debug, true, NavType.Settings);
             }
             else if (TapsOnVersion >= 5) {
-                AppText at = new AppText();
-                DisplayVersionLabel.Text = at.DisplayVersion + ", Taps: " + TapsOnVersion;
+                DisplayVersionLabel.Text = new AppText().DisplayVersion + ", Taps: " + TapsOnVersion;
             }
         }
 

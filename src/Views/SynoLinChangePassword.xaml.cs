@@ -57,8 +57,7 @@ namespace TorvaNia.Base.Views {
 					await ShowAlertAsync (AppResources.Get ("SynoLin_ChangePassword_AlertTitle"), AppResources.Get ("CreateAccount_PasswordNoMatch"));
 					return;
 				}
-				string errorMessage;
-					errorMessage = await AccountController.SubmitSynoLinChangePassword (OldPassword.Text, Password.Text);
+				await AccountController.SubmitSynoLinChangePassword (OldPassword.Text, Password.Text);
 				await ShowAlertAsync (AppResources.Get ("SynoLin_ChangePassword_AlertTitle"), AppResources.Get ("SynoLin_ChangePassword_Success"));
 				NavController.GoHome ();
 			}, AppResources.Get ("SynoLin_ChangePassword_AlertTitle"), false);

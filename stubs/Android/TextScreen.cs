@@ -230,7 +230,7 @@ public static class TextScreen
                     Number(depth, password ? line + " *" : line, type: value => input.Text = value);
                     return;
                 case Button button:
-                    Number(depth, "button: " + button.Text, () => ((IButtonController)button).SendClicked());
+                    Number(depth, "button: " + button.Text, () => button.SendClicked());
                     return;
                 case Picker picker:
                     var items = picker.Items;
@@ -321,7 +321,7 @@ public static class TextScreen
     /// ScrollView, Frame, ContentPage, templates and presenters included) and a ViewCell's view.</summary>
     static IEnumerable<Element> Children(Element element) =>
         element is ViewCell cell ? new Element[] { cell.View }.Where(v => v != null) :
-        element is Layout || element is Page ? ((IElementController)element).LogicalChildren : Enumerable.Empty<Element>();
+        element is Layout || element is Page ? element.LogicalChildren : Enumerable.Empty<Element>();
 
     static IEnumerable<string> LabelTexts(Element element) =>
         element is VisualElement { IsVisible: false } ? Enumerable.Empty<string>() :

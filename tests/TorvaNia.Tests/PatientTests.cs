@@ -83,7 +83,7 @@ namespace TorvaNia.Tests
             // The dialog names only the phone's last four digits.
             Assert.True(TextScreen.Shows("ending in: 0002."), TextScreen.Render());
             // A screen reader names each button by its own text.
-            IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+            IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
             var spoken = TextScreen.OnMain(() => All(TextScreen.CurrentPage).OfType<Button>().Where(b => b.Text is "Submit" or "Send PIN").Select(AutomationProperties.GetName).ToList());
             Assert.Equal(new[] { "Submit", "Send PIN" }, spoken);
             TextScreen.Tap("button: Cancel");
