@@ -60,7 +60,7 @@ namespace TorvaNia.Base.Views
                 // Cleared on both Continue and Cancel, presumably so GetNextPage moves past this
                 // page.
                 this.Data.ShowAutofill = false;
-                NavController.SwitchPage(await RefillController.GetNextPage(this.Data), true, 1);
+                NavController.SwitchPage(await RefillController.GetNextPage(this.Data), true, PagePushAnimationType.FromRight);
             }, null, false);
         }
 

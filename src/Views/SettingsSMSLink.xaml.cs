@@ -117,7 +117,7 @@ namespace TorvaNia.Base.Views
                         if (response.errorCode == -122)
                         {
                             await ShowAlertAsync("Session timed out.", "Please log back in.");
-                            NavController.SwitchPage(AccountController.Logout(true), true, 1);
+                            NavController.SwitchPage(AccountController.Logout(true), true, PagePushAnimationType.FromRight);
                         }
                         else if (response.error)
                         {
@@ -138,7 +138,7 @@ namespace TorvaNia.Base.Views
                             // only to the local Settings dictionary.
                             SMSEnabled = true;
                             SMSConfirmed = false;
-                            NavController.SwitchPage(new Settings(), true, 1);
+                            NavController.SwitchPage(new Settings(), true, PagePushAnimationType.FromRight);
                         }
                     }
                 }

@@ -129,7 +129,7 @@ namespace TorvaNia.Base.Views
                     // Validation decides which page to return to; that page is then passed to the
                     // navigation switch.
                     var page = await AccountController.Validate(false);
-                    NavController.SwitchPage(page, false, 1);
+                    NavController.SwitchPage(page, false, PagePushAnimationType.FromRight);
                 });
             }
             // Returning true stops the default back handling, because navigation was done here.
